@@ -81,7 +81,7 @@ namespace cylerel
 		/// <param name="channel">Desired channel for that signal, starting from 0.</param>
 		public Signal(WaveFile waveFile, int channel)
 		{
-			m_data = waveFile.GetChannelData(0);
+			m_data = waveFile.GetChannelData(channel);
 			m_sampleRate = waveFile.SampleRate;
 		}
 
@@ -94,7 +94,7 @@ namespace cylerel
 		/// <param name="endOffset">Last sample to copy.</param>
 		public Signal(WaveFile waveFile, int channel, uint startOffset, uint endOffset)
 		{
-			float[] data = waveFile.GetChannelData(0);
+			float[] data = waveFile.GetChannelData(channel);
 			// Both ends are inclusive. Example: start 10 and end 19 copy 10 samples.
 			m_data = new float[endOffset - startOffset + 1];
 			for (uint i = startOffset; i <= endOffset; i++)
