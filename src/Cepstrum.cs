@@ -177,15 +177,14 @@ namespace cylerel
 		/// </summary>
 		public void Normalize()
 		{
-			// Divides by the largest value, not the largest absolute value. Example: [2, -4, 1]
-			// becomes [1, -2, 0.5].
-			float max = float.MinValue;
+			// Divides by the largest absolute value. Example: [2, -4, 1] becomes [0.5, -1, 0.25].
+			float max = 0;
 
 			for (int i = 0; i < m_magnitudes.Length; i++)
 			{
-				if (m_magnitudes[i] > max)
+				if (System.Math.Abs(m_magnitudes[i]) > max)
 				{
-					max = m_magnitudes[i];
+					max = System.Math.Abs(m_magnitudes[i]);
 				}					
 			}
 

@@ -93,9 +93,9 @@ namespace cylerel
 		/// <returns>Cents.</returns>
 		public static int RatioToCents(float ratio)
 		{
-			// 3986.3137 is 1200/log10(2), so a ratio of 2 gives 1200 cents. The int cast truncates
-			// toward zero, so 1.5 (701.96 cents) gives 701.
-			return (int)(3986.313714*Math.Log10(ratio));
+			// 3986.3137 is 1200/log10(2), so a ratio of 2 gives 1200 cents. Rounds to the nearest
+			// cent, so 1.5 (701.96 cents) gives 702.
+			return (int)Math.Round(3986.313714*Math.Log10(ratio));
 		}
 
 		/// <summary>

@@ -359,13 +359,13 @@ namespace cylerel
 				return m_points.Count - 1;
 			}
 
-			// Returns the first point at or after offset. Example: points at 0 and 10 with offset
-			// 1 give index 1.
+			// Returns the nearer of the two points around offset. Example: points at 0 and 10 with
+			// offset 1 give index 0.
 			for (int i = 1; i < this.Length; i++)
 			{
 				if ( offset <= m_points[i].Offset )
 				{
-					return i;
+					return m_points[i].Offset - offset < offset - m_points[i - 1].Offset ? i : i - 1;
 				}
 			}
 

@@ -171,9 +171,8 @@ namespace cylerel
 
 		public static Spectrum operator *(Spectrum x, float s)
 		{
-			// p wraps x's own arrays, so the scaling below also changes x's magnitudes, and x and
-			// p share data afterwards.
-			Spectrum p = new Spectrum(x.m_magnitudes,x.m_phases);
+			// p gets copies of x's arrays, so x is left unchanged.
+			Spectrum p = new Spectrum((float[])x.m_magnitudes.Clone(), (float[])x.m_phases.Clone());
 			for (int i = 0; i < x.m_magnitudes.Length; i++)
 			{
 				p.m_magnitudes[i] *= s;
@@ -188,7 +187,7 @@ namespace cylerel
 
 		public static Spectrum operator *(Spectrum x, Spectrum y)
 		{
-			Spectrum p = new Spectrum(x.m_magnitudes,x.m_phases);
+			Spectrum p = new Spectrum((float[])x.m_magnitudes.Clone(), (float[])x.m_phases.Clone());
 			for (int i = 0; i < x.m_magnitudes.Length; i++)
 			{
 					p.m_magnitudes[i] *= y.m_magnitudes[i];
@@ -203,7 +202,7 @@ namespace cylerel
 
 		public static Spectrum operator /(Spectrum x, float s)
 		{
-			Spectrum p = new Spectrum(x.m_magnitudes, x.m_phases);
+			Spectrum p = new Spectrum((float[])x.m_magnitudes.Clone(), (float[])x.m_phases.Clone());
 			for (int i = 0; i < x.m_magnitudes.Length; i++)
 			{
 				p.m_magnitudes[i] /= s;
@@ -218,7 +217,7 @@ namespace cylerel
 
 		public static Spectrum operator /(Spectrum x, Spectrum y)
 		{
-			Spectrum p = new Spectrum(x.m_magnitudes,x.m_phases);
+			Spectrum p = new Spectrum((float[])x.m_magnitudes.Clone(), (float[])x.m_phases.Clone());
 			for (int i = 0; i < x.m_magnitudes.Length; i++)
 			{
 				// A zero bin in y yields 0 rather than infinity or NaN.
@@ -530,6 +529,7 @@ namespace cylerel
 					{
 						SpectralPeak previousPeak = peaks[numPeaks - 1];
 						previousPeak.binWidth = curBinWidth; 
+						peaks[numPeaks - 1] = previousPeak;
 					}
 					curBinWidth = 1;
 					i++;
@@ -542,6 +542,7 @@ namespace cylerel
 					{
 						SpectralPeak previousPeak = peaks[numPeaks - 1];
 						previousPeak.binWidth = curBinWidth; 
+						peaks[numPeaks - 1] = previousPeak;
 					}
 					curBinWidth = 0;
 				}
@@ -561,6 +562,7 @@ namespace cylerel
 						int previousPeakBinPos = (int)((previousPeak.frequency * 2 * (len - 1)) / m_sampleRate);
 						int previousPeakBinWidth = curBinWidth - (int)((extrac - previousPeakBinPos) / 2.0);
 						previousPeak.binWidth = previousPeakBinWidth;
+						peaks[numPeaks - 1] = previousPeak;
 						curBinWidth = (int)((extrac - previousPeakBinPos) / 2.0);
 					}
 
@@ -655,6 +657,7 @@ namespace cylerel
 				int previousPeakBinWidth = curBinWidth - (int)((i - previousPeakBin) / 2.0);
 				SpectralPeak previousPeak = peaks[numPeaks - 1];
 				previousPeak.binWidth = previousPeakBinWidth;
+				peaks[numPeaks - 1] = previousPeak;
 				curBinWidth = (int)((i - previousPeakBin) / 2.0);
 			}
 
@@ -847,7 +850,7 @@ namespace cylerel
 			{
 				if (m_magnitudes[i] >= threshold && m_magnitudes[i + 1] < threshold)
 				{
-					delta = (GetBinCenterFrequency(i+1) - GetBinCenterFrequency(i)) * ((threshold - m_magnitudes[i+1]) / (m_magnitudes[i] - m_magnitudes[i+1]));
+					delta = (GetBinCenterFrequency(i+1) - GetBinCenterFrequency(i)) * ((m_magnitudes[i] - threshold) / (m_magnitudes[i] - m_magnitudes[i+1]));
 					delta += GetBinCenterFrequency(i);
 					return delta;
 				}

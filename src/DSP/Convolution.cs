@@ -64,10 +64,11 @@ namespace cylerel.DSP
             int N_2 = N >> 1;
 
             MathUtils.ZeroPad(ref h, N);
-            Fourier.RealFFT(h, N_2, TransformDirection.Forward); //h now contains the DFT
+            Fourier.RealFFT(h, N, TransformDirection.Forward); //h now contains the DFT
 
+            // Forward, forward and inverse leave a gain of N/2, which this scaling undoes.
             for (int i = 0; i < N; i++)
-                h[i] *= N;
+                h[i] *= 2.0f / N;
 
             float[] Xk = new float[N];
             // Carries the M - 1 tail samples of one block into the next.
@@ -88,9 +89,9 @@ namespace cylerel.DSP
                     if(position != M)
                         flag = true;
 
-                Fourier.RealFFT(temp, N_2, TransformDirection.Forward);
+                Fourier.RealFFT(temp, N, TransformDirection.Forward);
                 cmult(Xk, h, temp, N);  //X*H
-                Fourier.RealFFT(Xk, N_2, TransformDirection.Backwards);
+                Fourier.RealFFT(Xk, N, TransformDirection.Backwards);
 
                 for( int i = 0; i < Mm1; i++)
                 {

@@ -945,8 +945,10 @@ namespace cylerel.DSP
             HT = new float[data.Length];
             for (int i = 0; i < data.Length; i++)
             {
-                // Imaginary part of the inverse, divided by N because the transform is unscaled.
-                HT[i] = HD[2 * i + 1] / data.Length;
+                // Minus the imaginary part of the inverse, divided by N because the transform is
+                // unscaled; the forward transform uses e^(+i...), so the bins kept are the negative
+                // frequencies.
+                HT[i] = -HD[2 * i + 1] / data.Length;
             }
             return HT;
         }

@@ -77,8 +77,7 @@ namespace cylerel.DSP
                     coefs[i] += m_lpcData.R[i, j] * m_lpcData.corr[1 + j];
             }
 
-            // The value returned as power is the residual RMS divided by the number of predicted
-            // samples.
+            // The value returned as power is the RMS of the residual over the predicted samples.
             power = Predict(ref x, ref coefs, (int)order, ref residue);
         }
 
@@ -128,13 +127,12 @@ namespace cylerel.DSP
             }
 
             // normalize RMS 
-            return  (float)Math.Sqrt(rms) / passes;
+            return  (float)Math.Sqrt(rms / passes);
         }
 
 
         /// <summary>
-        /// Writes raw autocorrelation into y, then returns a pitch lag. The inner bound m-k-1 drops
-        /// the last product, so for example y[0] omits x[m-1]^2.
+        /// Writes raw autocorrelation into y, then returns a pitch lag.
         /// </summary>
         static float Autocorrelate(float[] x, float[] y)
         {
@@ -142,7 +140,7 @@ namespace cylerel.DSP
             for (int k = 0; k < m; k++)
             {
                 float sum = 0;
-                for (int i = 0; i < m - k - 1; i++)
+                for (int i = 0; i < m - k; i++)
                 {
                     sum = sum + x[i] * x[i + k];
                 }
@@ -510,7 +508,7 @@ namespace cylerel.DSP
                 rad = Laguerre(ad, m, rad, eps, 0);
 
                 // Drops a tiny imaginary part so that nearly real roots are treated as real.
-                if (Math.Abs(rad.Im) <= Math.Pow(2.0f * eps, 2.0f * Math.Abs(rad.Re)))
+                if (Math.Abs(rad.Im) <= 2.0f * eps * Math.Abs(rad.Re))
                     rad.Im = 0.0f;
 
                 r[m - 1] = rad;

@@ -81,8 +81,8 @@ namespace cylerel.DSP
             //length of the magnitude spectrum
             int len = (int)m_spectrum.Size;
 
-            //fft bin width in hertz
-            float fftBinWidth = m_spectrum.SampleRate / len;
+            //fft bin width in hertz: len bins span 0 Hz to Nyquist
+            float fftBinWidth = m_spectrum.SampleRate / (2 * (len - 1));
 
             //lowest triangular filter bin index
             m_lowIndex = (int)(m_lowFreq / fftBinWidth + 1.5f);

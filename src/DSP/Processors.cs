@@ -690,13 +690,13 @@ namespace cylerel.DSP
             {
                 // A quiet run that reaches the end is never closed inside the loop, so it is
                 // measured against minSamples here.
-                if (signal.Data.Length - 1 - cutBegin >= minSamples)
+                if (signal.Data.Length - cutBegin >= minSamples)
                 {
-                    newLength -= (int)(signal.Data.Length - 1 - cutBegin);
+                    newLength -= (int)(signal.Data.Length - cutBegin);
                 }
                 else
                 {
-                    for (int m = cutBegin; m < signal.Data.Length - 1; m++)
+                    for (int m = cutBegin; m < signal.Data.Length; m++)
                     {
                         markers[m] = 1f;
                     }
@@ -838,13 +838,13 @@ namespace cylerel.DSP
             // Handle cut at the very end
             if (markers[stride - 1] == 0f)
             {
-                if (stride - 1 - cutBegin >= minSamples)
+                if (stride - cutBegin >= minSamples)
                 {
-                    newStride -= (int)(stride - 1 - cutBegin);
+                    newStride -= (int)(stride - cutBegin);
                 }
                 else
                 {
-                    for (int m = cutBegin; m < stride - 1; m++)
+                    for (int m = cutBegin; m < stride; m++)
                     {
                         markers[m] = 1f;
                     }

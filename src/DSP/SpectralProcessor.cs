@@ -177,15 +177,14 @@ namespace cylerel.DSP
                     for (k = 0; k <= fftFrameSize2; k++)
                     {
                         /* this does the actual pitch shifting */
-                        synMagn[k] = gAnaMagn[k] * 0.6f;
-                        // Only bins below fftFrameSize2/20 keep their measured frequency; the rest
-                        // get frequency 0, and every magnitude is scaled by 0.6. Example:
-                        // fftFrameSize 2048 keeps bins 0 to 50.
-                        if (k < fftFrameSize2 / 20)
+                        // Analysis bin k moves to synthesis bin k * pitchShift, its frequency
+                        // scaled by pitchShift and its magnitude by 0.6.
+                        index = (long)(k * pitchShift);
+                        if (index <= fftFrameSize2)
                         {
-                            synFreq[k] = gAnaFreq[k];
+                            synMagn[index] += gAnaMagn[k] * 0.6f;
+                            synFreq[index] = gAnaFreq[k] * pitchShift;
                         }
-                        else synFreq[k] = 0;
                     }
 
                     /* ***************** SYNTHESIS ******************* */
