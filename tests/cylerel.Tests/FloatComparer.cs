@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+
+namespace cylerel.Tests
+{
+    /// <summary>
+    /// Compares floats within a tolerance, for Assert.Equal on arrays.
+    /// </summary>
+    internal class FloatComparer : IEqualityComparer<float>
+    {
+        private readonly float m_tolerance;
+
+        public FloatComparer(float tolerance)
+        {
+            m_tolerance = tolerance;
+        }
+
+        public bool Equals(float x, float y)
+        {
+            return Math.Abs(x - y) <= m_tolerance;
+        }
+
+        public int GetHashCode(float obj)
+        {
+            return 0;
+        }
+    }
+}
