@@ -7,15 +7,15 @@ namespace cylerel.Tests
     public class LPCTests
     {
         /// <summary>
-        /// An autoregressive process x[n] = e[n] - a1 x[n-1] - ... driven by seeded noise.
+        /// The impulse response of the all-pole filter 1 / (1 + a1 z^-1 + ...), whose
+        /// autocorrelation gives back a.
         /// </summary>
-        private static float[] ARProcess(double[] a, int length)
+        private static float[] ImpulseResponse(double[] a, int length)
         {
-            Random random = new Random(3);
             float[] x = new float[length];
             for (int n = 0; n < length; n++)
             {
-                double value = random.NextDouble() - 0.5;
+                double value = n == 0 ? 1 : 0;
                 for (int k = 1; k < a.Length && k <= n; k++)
                 {
                     value -= a[k] * x[n - k];
@@ -25,23 +25,26 @@ namespace cylerel.Tests
             return x;
         }
 
-        [Fact]
-        public void Analyze_StablePoles_AreLeftWhereTheyAre()
+        [Theory]
+        [InlineData(2)]
+        [InlineData(4)]
+        public void Analyze_StablePoles_AreLeftWhereTheyAre(int order)
         {
-            // (1 + 0.81 z^-2)(1 - 1.6 cos 45° z^-1 + 0.64 z^-2): poles 0.9 at 90° and 0.8 at 45°.
+            // Poles 0.9 at +-90°: 1 + 0.81 z^-2; for order 4 also 0.8 at +-45°:
+            // (1 + 0.81 z^-2)(1 - 1.6 cos 45° z^-1 + 0.64 z^-2).
             double c = 1.6 * Math.Cos(Math.PI / 4);
-            float[] x = ARProcess(new[] { 1, -c, 0.64 + 0.81, -0.81 * c, 0.81 * 0.64 }, 4000);
-            float[] plain = new float[5];
-            float[] moved = new float[5];
+            double[] a = order == 2 ? new[] { 1, 0, 0.81 } : new[] { 1, -c, 0.64 + 0.81, -0.81 * c, 0.81 * 0.64 };
+            float[] x = ImpulseResponse(a, 400);
+            float[] plain = new float[order + 1];
+            float[] moved = new float[order + 1];
 
-            float error = LPC.Analyze(x, x.Length, plain, 4, LPC.StabilityCheck.NoAction);
-            LPC.Analyze(x, x.Length, moved, 4, LPC.StabilityCheck.MovePolesInsideUnitCircle);
+            float error = LPC.Analyze(x, x.Length, plain, order, LPC.StabilityCheck.NoAction);
+            LPC.Analyze(x, x.Length, moved, order, LPC.StabilityCheck.MovePolesInsideUnitCircle);
 
             Assert.True(error > 0);
-            Assert.Equal(-c, plain[1], 1);
-            Assert.Equal(0.81 * 0.64, plain[4], 1);
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i <= order; i++)
             {
+                Assert.Equal(a[i], plain[i], 3);
                 Assert.Equal(plain[i], moved[i], 3);
             }
         }
