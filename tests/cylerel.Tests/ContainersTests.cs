@@ -47,7 +47,7 @@ namespace cylerel.Tests
 
             envelope.Scale(4, 3);
             Assert.Equal(4f, envelope.GetLength());
-            Assert.Equal(new float[] { 1, -3, 2 }, envelope.Points.ConvertAll(p => p.Amplitude), new FloatComparer(1e-6f));
+            Assert.Equal(new float[] { 1, -3, 2 }, envelope.Points.ConvertAll(p => p.Amplitude), new ToleranceComparer(1e-6));
         }
 
         [Fact]

@@ -30,8 +30,8 @@ namespace cylerel.Tests
             float[] linked = Processors.Normalize(data, 2, Processors.ChannelsMode.Linked, 0.5f);
             float[] unlinked = Processors.Normalize(data, 2, Processors.ChannelsMode.Unlinked, 0.5f);
 
-            Assert.Equal(new float[] { 0.5f, 0.25f, -0.5f, -0.25f }, linked, new FloatComparer(1e-6f));
-            Assert.Equal(new float[] { 0.5f, 0.5f, -0.5f, -0.5f }, unlinked, new FloatComparer(1e-6f));
+            Assert.Equal(new float[] { 0.5f, 0.25f, -0.5f, -0.25f }, linked, new ToleranceComparer(1e-6));
+            Assert.Equal(new float[] { 0.5f, 0.5f, -0.5f, -0.5f }, unlinked, new ToleranceComparer(1e-6));
             Assert.Throws<Exception>(() => Processors.Normalize(null, 2, Processors.ChannelsMode.Linked, 0.5f));
         }
 
@@ -59,9 +59,9 @@ namespace cylerel.Tests
             Signal faded = Processors.Fade(signal, 0.5f, 0.25f, Processors.LevelCurve.Linear, Processors.LevelCurve.HalfSine);
             float[] buffer = Processors.Fade(Stereo(signal.Data), 2, 8, 0.25f, 0.5f, Processors.LevelCurve.Exponential, Processors.LevelCurve.Linear);
 
-            Assert.Equal(new float[] { 0, 1 / 3f, 2 / 3f, 1, 1, 1, 1, 0 }, faded.Data, new FloatComparer(1e-6f));
+            Assert.Equal(new float[] { 0, 1 / 3f, 2 / 3f, 1, 1, 1, 1, 0 }, faded.Data, new ToleranceComparer(1e-6));
             Assert.Equal(1f, signal[0]);
-            Assert.Equal(Stereo(new float[] { e, 1, 1, 1, 1, 2 / 3f, 1 / 3f, 0 }), buffer, new FloatComparer(1e-6f));
+            Assert.Equal(Stereo(new float[] { e, 1, 1, 1, 1, 2 / 3f, 1 / 3f, 0 }), buffer, new ToleranceComparer(1e-6));
             Assert.Throws<Exception>(() => Processors.Fade(signal, -0.1f, 0, Processors.LevelCurve.Linear, Processors.LevelCurve.Linear));
             Assert.Throws<Exception>(() => Processors.Fade(signal, 0, 2f, Processors.LevelCurve.Linear, Processors.LevelCurve.Linear));
             Assert.Throws<Exception>(() => Processors.Fade(Stereo(signal.Data), 2, 8, 2f, 0, Processors.LevelCurve.Linear, Processors.LevelCurve.Linear));

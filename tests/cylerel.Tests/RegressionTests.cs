@@ -53,7 +53,7 @@ namespace cylerel.Tests
             model.Regress(ref x, ref y, 2);
             model.FittedValue(4, ref fitted);
 
-            Assert.Equal(new[] { 1.0, -2.0, 0.5 }, Parameters(model), new DoubleComparer(1e-9));
+            Assert.Equal(new[] { 1.0, -2.0, 0.5 }, Parameters(model), new ToleranceComparer(1e-9));
             Assert.Equal(1f, fitted, 4);
             Assert.Equal(CurveType.Polynomial, model.CurveType);
         }
@@ -66,7 +66,7 @@ namespace cylerel.Tests
 
             Regression model = new ExponentialModel().Regress(ref x, ref y);
 
-            Assert.Equal(new[] { 2.0, 0.3 }, Parameters(model), new DoubleComparer(1e-4));
+            Assert.Equal(new[] { 2.0, 0.3 }, Parameters(model), new ToleranceComparer(1e-4));
         }
 
         [Fact]
@@ -77,7 +77,7 @@ namespace cylerel.Tests
 
             Regression model = new SinusoidalModel().Regress(ref x, ref y);
 
-            Assert.Equal(new[] { 1.0, 2.0, 0.0013, 0.2 }, Parameters(model), new DoubleComparer(1e-4));
+            Assert.Equal(new[] { 1.0, 2.0, 0.0013, 0.2 }, Parameters(model), new ToleranceComparer(1e-4));
         }
 
         [Fact]
@@ -103,7 +103,7 @@ namespace cylerel.Tests
 
             new NonLinearRegression(1e-8, 10, Decomposition.SingularValueDecomposition).GNInvoker(model);
 
-            Assert.Equal(new[] { 2.0, 0.3 }, Parameters(model), new DoubleComparer(1e-4));
+            Assert.Equal(new[] { 2.0, 0.3 }, Parameters(model), new ToleranceComparer(1e-4));
         }
 
         [Fact]
@@ -121,7 +121,7 @@ namespace cylerel.Tests
 
             new NonLinearRegression(1e-12, 50, Decomposition.LUDecomposition).LMInvoker(model);
 
-            Assert.Equal(new[] { 3.0, 7.0 }, Parameters(model), new DoubleComparer(1e-6));
+            Assert.Equal(new[] { 3.0, 7.0 }, Parameters(model), new ToleranceComparer(1e-6));
         }
 
         [Fact]

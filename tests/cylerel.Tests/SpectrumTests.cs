@@ -77,12 +77,12 @@ namespace cylerel.Tests
             Spectrum spectrum = new Spectrum(new float[] { 1, 2, 4 }, new float[3]);
 
             spectrum.ToLogScale();
-            Assert.Equal(new float[] { -12.0412f, -6.0206f, 0 }, spectrum.Magnitudes, new FloatComparer(1e-3f));
+            Assert.Equal(new float[] { -12.0412f, -6.0206f, 0 }, spectrum.Magnitudes, new ToleranceComparer(1e-3));
             Assert.True(spectrum.IsNormalized());
             spectrum.ToLinearScale();
-            Assert.Equal(new float[] { 0.25f, 0.5f, 1 }, spectrum.Magnitudes, new FloatComparer(1e-5f));
+            Assert.Equal(new float[] { 0.25f, 0.5f, 1 }, spectrum.Magnitudes, new ToleranceComparer(1e-5));
             spectrum.ToPowerSpectrum();
-            Assert.Equal(new float[] { 0.0625f, 0.25f, 1 }, spectrum.Magnitudes, new FloatComparer(1e-5f));
+            Assert.Equal(new float[] { 0.0625f, 0.25f, 1 }, spectrum.Magnitudes, new ToleranceComparer(1e-5));
             Assert.Equal(Spectrum.SpectrumType.Power, spectrum.Type);
         }
 
@@ -103,7 +103,7 @@ namespace cylerel.Tests
             Assert.Equal(new float[] { 0.125f, 0.25f, 1 }, linear.Magnitudes);
             Assert.True(linear.IsNormalized());
             Assert.Equal(Spectrum.SpectrumScale.Logarithmic, log.Scale);
-            Assert.Equal(new float[] { -26, -12, 0 }, log.Magnitudes, new FloatComparer(1e-3f));
+            Assert.Equal(new float[] { -26, -12, 0 }, log.Magnitudes, new ToleranceComparer(1e-3));
             Assert.Equal(new float[3], silent.Magnitudes);
             Assert.False(new Spectrum(0).IsNormalized());
         }

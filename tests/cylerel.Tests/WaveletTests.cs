@@ -19,7 +19,7 @@ namespace cylerel.Tests
             Assert.NotEqual(input, data);
             wavelet.WaveletTransform(ref data, 16, TransformDirection.Backwards);
 
-            Assert.Equal(input, data, new FloatComparer(1e-5f));
+            Assert.Equal(input, data, new ToleranceComparer(1e-5));
         }
     }
 }

@@ -26,7 +26,7 @@ namespace cylerel.Tests
         [Fact]
         public void CreateWindow_TakesOneParameterForParameterisedTypesOnly()
         {
-            Assert.Equal(new float[] { 0.08f, 0.54f, 1f, 0.54f, 0.08f }, Window.CreateWindow(Window.WindowType.Hamming, 5), new FloatComparer(1e-6f));
+            Assert.Equal(new float[] { 0.08f, 0.54f, 1f, 0.54f, 0.08f }, Window.CreateWindow(Window.WindowType.Hamming, 5), new ToleranceComparer(1e-6));
             float[] gaussian = Window.CreateWindow(Window.WindowType.Gaussian, 5, 2f);
             Assert.Equal((float)Math.Exp(-2), gaussian[0], 6);
             Assert.Equal((float)Math.Exp(-0.5), Window.CreateWindow(Window.WindowType.Gaussian, 5)[0], 6);
