@@ -61,7 +61,6 @@ namespace cylerel.DSP
             // An M-sample block convolved with M taps gives 2M - 1 values, and N at least that
             // avoids circular wrap; e.g. M 100 gives 199, then 256.
             int N = (int)MathUtils.NextPowerOf2(((2 * M) - 1));
-            int N_2 = N >> 1;
 
             MathUtils.ZeroPad(ref h, N);
             Fourier.RealFFT(h, N, TransformDirection.Forward); //h now contains the DFT
