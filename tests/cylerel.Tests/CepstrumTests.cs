@@ -6,20 +6,10 @@ namespace cylerel.Tests
 {
     public class CepstrumTests
     {
-        private static float[] Tone(float frequency, float sampleRate, int length)
-        {
-            float[] data = new float[length];
-            for (int i = 0; i < length; i++)
-            {
-                data[i] = 100f * (float)Math.Sin(2 * Math.PI * frequency * i / sampleRate);
-            }
-            return data;
-        }
-
         [Fact]
         public void Cepstrum_OfATone_PutsItsEnergyInTheToneMelBand()
         {
-            Cepstrum cepstrum = new Cepstrum(Tone(1000, 44100, 2048), 20, 100, 8000, 44100, 1);
+            Cepstrum cepstrum = new Cepstrum(Tones.Sine(1000, 44100, 2048, 100), 20, 100, 8000, 44100, 1);
 
             Assert.Equal(20, cepstrum.Magnitudes.Length);
             Assert.All(cepstrum.Magnitudes, c => Assert.True(float.IsFinite(c)));
@@ -60,7 +50,7 @@ namespace cylerel.Tests
         [Fact]
         public void Cepstrogram_HasAFramePerSlide_AndNormalizesToZeroOne()
         {
-            float[] data = Tone(440, 16000, 5000);
+            float[] data = Tones.Sine(440, 16000, 5000, 100);
 
             Cepstrogram cepstrogram = new Cepstrogram(data, 1024, 13, 100, 8000, 1, 1024, Window.WindowType.Hamming, 16000);
             cepstrogram.Normalize();

@@ -6,16 +6,6 @@ namespace cylerel.Tests
 {
     public class FIRTests
     {
-        private static float[] Tone(double cyclesPerSample, int length)
-        {
-            float[] data = new float[length];
-            for (int i = 0; i < length; i++)
-            {
-                data[i] = (float)Math.Sin(2 * Math.PI * cyclesPerSample * i);
-            }
-            return data;
-        }
-
         private static float SteadyPeak(float[] data)
         {
             float peak = 0;
@@ -31,8 +21,8 @@ namespace cylerel.Tests
         {
             FIR filter = new FIR();
             filter.BCoeffs = FIR.DesignLowpass(0.1f, 101, Window.WindowType.Hamming);
-            float[] low = Tone(0.02, 1000);
-            float[] high = Tone(0.3, 1000);
+            float[] low = Tones.Sine(0.02, 1, 1000);
+            float[] high = Tones.Sine(0.3, 1, 1000);
 
             filter.Process(low);
             filter.ClearHistory();
@@ -47,7 +37,7 @@ namespace cylerel.Tests
         {
             FIR filter = new FIR();
             filter.BCoeffs = FIR.DesignLowpass(0.2f, 11, Window.WindowType.Blackman);
-            float[] whole = Tone(0.05, 64);
+            float[] whole = Tones.Sine(0.05, 1, 64);
             float[] first = new float[32];
             float[] second = new float[32];
             Array.Copy(whole, first, 32);

@@ -6,16 +6,6 @@ namespace cylerel.Tests
 {
     public class FourierTests
     {
-        private static float[] Sine(int length, double cyclesPerSample, double amplitude = 1.0, double phase = 0.0)
-        {
-            float[] data = new float[length];
-            for (int i = 0; i < length; i++)
-            {
-                data[i] = (float)(amplitude * Math.Sin(2 * Math.PI * cyclesPerSample * i + phase));
-            }
-            return data;
-        }
-
         [Fact]
         public void FFT_OnComplexAndInterleavedData_GivesTheUnscaledPositiveExponentTransform()
         {
@@ -57,7 +47,7 @@ namespace cylerel.Tests
         [Fact]
         public void RealFFT_ForwardThenInverse_GivesTheInputTimesHalfN()
         {
-            float[] data = Sine(32, 3.0 / 32, 1.0, 0.3);
+            float[] data = Tones.Sine(3, 32, 32, 1, 0.3);
             float[] copy = (float[])data.Clone();
 
             Fourier.RealFFT(copy, 32, TransformDirection.Forward);
@@ -72,7 +62,7 @@ namespace cylerel.Tests
         [Fact]
         public void MagnitudeSpectrum_AndGoertzel_FindASineAtItsBin()
         {
-            float[] data = Sine(64, 8.0 / 64);
+            float[] data = Tones.Sine(8, 64, 64);
 
             Spectrum spectrum = Fourier.MagnitudeSpectrum(data);
 
@@ -109,8 +99,8 @@ namespace cylerel.Tests
         [Fact]
         public void Hilbert_OfACosine_IsTheSine()
         {
-            float[] cosine = Sine(64, 4.0 / 64, 1.0, Math.PI / 2);
-            float[] sine = Sine(64, 4.0 / 64);
+            float[] cosine = Tones.Sine(4, 64, 64, 1, Math.PI / 2);
+            float[] sine = Tones.Sine(4, 64, 64);
 
             float[] hilbert = Fourier.Hilbert(ref cosine);
 

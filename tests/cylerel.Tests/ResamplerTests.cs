@@ -7,16 +7,6 @@ namespace cylerel.Tests
 {
     public class ResamplerTests
     {
-        private static Signal Tone(float frequency, float sampleRate, int length)
-        {
-            float[] data = new float[length];
-            for (int i = 0; i < length; i++)
-            {
-                data[i] = (float)Math.Sin(2 * Math.PI * frequency * i / sampleRate);
-            }
-            return new Signal(data, sampleRate);
-        }
-
         /// <summary>
         /// RMS of the middle half, away from the edges the interpolation can't fill.
         /// </summary>
@@ -32,16 +22,16 @@ namespace cylerel.Tests
         [InlineData(48000)]
         public void Resample_KeepsTheTonesFrequency(double newSampleRate)
         {
-            Signal signal = Tone(1000, 44100, 4410);
+            Signal signal = new Signal(Tones.Sine(1000, 44100, 4410), 44100);
 
             Resampler.Resample(signal, newSampleRate, 32);
 
             Assert.Equal((float)newSampleRate, signal.SampleRate);
             Assert.Equal((uint)(newSampleRate / 10), signal.Length);
             float[] data = signal.Data;
-            // 0.1 s of 1 kHz crosses zero 200 times; the Goertzel bin of 1 kHz holds the tone.
+            // 0.1 s of 1 kHz crosses zero about 200 times, and the samples follow the sine.
             Assert.InRange(Stats.ZeroCrossings(ref data), 198, 201);
-            float expected = Tone(1000, (float)newSampleRate, data.Length).Data[data.Length / 2];
+            float expected = Tones.Sine(1000, newSampleRate, data.Length)[data.Length / 2];
             Assert.Equal(expected, data[data.Length / 2], 2);
             Assert.Equal((float)Math.Sqrt(0.5), MiddleRMS(signal), 2);
         }
@@ -49,7 +39,7 @@ namespace cylerel.Tests
         [Fact]
         public void Resample_Down_AttenuatesToneAboveTheNewNyquist()
         {
-            Signal signal = Tone(15000, 44100, 4410);
+            Signal signal = new Signal(Tones.Sine(15000, 44100, 4410), 44100);
 
             Resampler.Resample(signal, 22050, 32);
 

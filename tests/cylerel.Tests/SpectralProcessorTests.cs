@@ -6,16 +6,6 @@ namespace cylerel.Tests
 {
     public class SpectralProcessorTests
     {
-        private static float[] Tone(float frequency, int length)
-        {
-            float[] data = new float[length];
-            for (int i = 0; i < length; i++)
-            {
-                data[i] = (float)Math.Sin(2 * Math.PI * frequency * i / 8000);
-            }
-            return data;
-        }
-
         private static float[] Shift(float pitchShift, float[] input)
         {
             float[] output = new float[input.Length];
@@ -26,7 +16,7 @@ namespace cylerel.Tests
         [Fact]
         public void Process_FactorOne_GivesTheInputBackDelayed()
         {
-            float[] input = Tone(440, 8192);
+            float[] input = Tones.Sine(440, 8000, 8192);
 
             float[] output = Shift(1, input);
 
@@ -54,7 +44,7 @@ namespace cylerel.Tests
         [Fact]
         public void Process_FactorTwo_DoublesTheFrequency()
         {
-            float[] output = Shift(2, Tone(440, 8192));
+            float[] output = Shift(2, Tones.Sine(440, 8000, 8192));
             float[] steady = new float[1024];
             Array.Copy(output, 4096, steady, 0, 1024);
 

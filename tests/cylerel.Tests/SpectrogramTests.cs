@@ -8,12 +8,7 @@ namespace cylerel.Tests
     {
         private static Spectrogram Of(int length, float amplitude)
         {
-            float[] data = new float[length];
-            for (int i = 0; i < length; i++)
-            {
-                data[i] = amplitude * (float)Math.Sin(2 * Math.PI * 440 * i / 8000);
-            }
-            return new Spectrogram(data, 256, 200, Window.WindowType.Hanning, 8000);
+            return new Spectrogram(Tones.Sine(440, 8000, length, amplitude), 256, 200, Window.WindowType.Hanning, 8000);
         }
 
         [Fact]
