@@ -99,17 +99,30 @@ namespace cylerel.Tests
             Assert.Null(parameters);
         }
 
-        [Fact]
-        public void GaussParameters_RoundTripThroughXml()
+        private static T RoundTripThroughXml<T>(T parameters)
         {
-            XmlSerializer serializer = new XmlSerializer(typeof(GaussParameters));
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
             StringWriter writer = new StringWriter();
+            serializer.Serialize(writer, parameters);
+            return (T)serializer.Deserialize(new StringReader(writer.ToString()));
+        }
 
-            serializer.Serialize(writer, new GaussParameters(1.5f, 0.25f));
-            GaussParameters read = (GaussParameters)serializer.Deserialize(new StringReader(writer.ToString()));
+        [Fact]
+        public void Parameters_RoundTripThroughXml()
+        {
+            GaussParameters gauss = RoundTripThroughXml(new GaussParameters(1.5f, 0.25f));
 
-            Assert.Equal(1.5f, read.Mu);
-            Assert.Equal(0.25f, read.Sigma);
+            Assert.Equal(1.5f, gauss.Mu);
+            Assert.Equal(0.25f, gauss.Sigma);
+            Assert.Equal(3.5f, RoundTripThroughXml(new PoissonParameters(3.5f)).Lambda);
+        }
+
+        [Fact]
+        public void DiscreteHistogram_ScalesByTheSmallestValue_FirstSampleIncluded()
+        {
+            float[] data = { 0.5f, 1.5f };
+
+            Assert.Equal(new float[] { 0, 1, 0, 1 }, new DistributionFinder().HistogramData(ref data, 4));
         }
 
         private static byte[] WriteBinary(DistributionParameters parameters, Endianness endianness, int offset = 0)

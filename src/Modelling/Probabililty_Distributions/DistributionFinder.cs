@@ -279,7 +279,7 @@ namespace cylerel.Modelling.Probabililty_Distributions
 
 			Single min = 1;
 			Single[] d = new Single[data.Length];
-			for (Int32 i = 1; i < data.Length; i++)
+			for (Int32 i = 0; i < data.Length; i++)
 			{
 				if (data[i] != 0)
 				{

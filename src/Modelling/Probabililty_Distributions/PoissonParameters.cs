@@ -46,9 +46,8 @@ namespace cylerel.Modelling.Probabililty_Distributions
 		
 		public override void WriteXml(XmlWriter writer)
 		{
-			writer.WriteStartElement(this.GetType().ToString());
+			writer.WriteAttributeString("type", this.GetType().ToString());
 			writer.WriteAttributeString("Lambda", this.Lambda.ToString());
-			writer.WriteEndElement();
 		}
 		#endregion
 
