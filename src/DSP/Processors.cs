@@ -655,6 +655,9 @@ namespace cylerel.DSP
                 // Compute blocks to remove
                 markers[s] = (float)System.Math.Sqrt(sumSqr / windowLength);
                 previousSumSqr = sumSqr;
+                // Digital silence has an RMS of exactly 0, which LinearToDB reads as -96 dB: where
+                // that is not below the threshold the sample is kept, so its marker must not be 0.
+                if (markers[s] == 0f && Converter.LinearToDB(0f) >= threshold) markers[s] = 1f;
                 // The level is the RMS of a centred window, so samples within about margin of a
                 // loud passage are usually kept, leaving a short lead-in and tail around sound.
                 if (Converter.LinearToDB(markers[s]) < threshold)
@@ -811,6 +814,9 @@ namespace cylerel.DSP
                 // Compute blocks to be removed
                 markers[s] = (float)System.Math.Sqrt(sumSqr / windowLength);
                 previousSumSqr = sumSqr;
+                // Digital silence has an RMS of exactly 0, which LinearToDB reads as -96 dB: where
+                // that is not below the threshold the sample is kept, so its marker must not be 0.
+                if (markers[s] == 0f && Converter.LinearToDB(0f) >= threshold) markers[s] = 1f;
                 if (Converter.LinearToDB(markers[s]) < threshold)
                 {
                     markers[s] = 0f;

@@ -118,6 +118,18 @@ namespace cylerel.Tests
         }
 
         [Fact]
+        public void RemoveQuietParts_KeepsDigitalSilenceAtMinus96dB()
+        {
+            float[] data = new float[8000];
+            Array.Copy(Tones.Sine(440, 8000, 4000, 0.5), 0, data, 2000, 4000);
+
+            Assert.Equal(data, Processors.RemoveQuietParts(new Signal(data, 8000), -96, 0.1f, 0.01f).Data);
+            Assert.Equal(Stereo(data), Processors.RemoveQuietParts(Stereo(data), 2, 8000, -96, 0.1f, 0.01f));
+            Assert.InRange(Processors.RemoveQuietParts(new Signal(data, 8000), -60, 0.1f, 0.01f).Data.Length, 4000, 4100);
+            Assert.InRange(Processors.RemoveQuietParts(Stereo(data), 2, 8000, -60, 0.1f, 0.01f).Length, 8000, 8200);
+        }
+
+        [Fact]
         public void RemoveQuietParts_RejectsABadThresholdOrWindow()
         {
             Signal signal = new Signal(new float[100], 8000);
