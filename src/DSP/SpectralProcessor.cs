@@ -77,14 +77,15 @@ namespace cylerel.DSP
             /* set up some handy variables */
             fftFrameSize2 = fftFrameSize / 2;
             // Hop between frames. Example: fftFrameSize 2048 with osamp 4 gives stepSize 512, a
-            // latency of 1536 samples and freqPerBin of about 21.5 Hz at 44.1 kHz.
+            // latency of 2048 samples and freqPerBin of about 21.5 Hz at 44.1 kHz.
             stepSize = fftFrameSize / osamp;
             freqPerBin = sampleRate / (double)fftFrameSize;
             // Phase that a sinusoid centred on bin 1 advances per hop; bin k expects k times this.
             expct = 2.0 * System.Math.PI * (double)stepSize / (double)fftFrameSize;
             inFifoLatency = fftFrameSize - stepSize;
-            // Starting gRover at inFifoLatency makes gRover - inFifoLatency index gOutFIFO from 0,
-            // so output lags input by inFifoLatency samples.
+            // Starting gRover at inFifoLatency makes gRover - inFifoLatency index gOutFIFO from 0.
+            // A frame's first stepSize outputs come from input one whole frame earlier, so output
+            // lags input by fftFrameSize samples.
             if (gRover == 0L)
             {
                 gRover = inFifoLatency;

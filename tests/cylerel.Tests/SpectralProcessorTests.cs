@@ -16,28 +16,38 @@ namespace cylerel.Tests
         [Fact]
         public void Process_FactorOne_GivesTheInputBackDelayed()
         {
-            float[] input = Tones.Sine(440, 8000, 8192);
+            Random random = new Random(1);
+            float[] input = new float[8192];
+            for (int i = 0; i < input.Length; i++)
+            {
+                input[i] = (float)(random.NextDouble() * 2 - 1);
+            }
 
             float[] output = Shift(1, input);
 
-            // The delay is fftFrameSize - stepSize = 768 samples (the phase vocoder adds a
-            // sample or two of phase), and the level about 0.9.
+            // Noise does not repeat, so the best lag is the real delay: fftFrameSize samples.
+            int bestLag = 0;
             double best = 0, outputEnergy = 0, inputEnergy = 0;
-            for (int i = 3000; i < 7000; i++)
-            {
-                outputEnergy += output[i] * output[i];
-                inputEnergy += input[i] * input[i];
-            }
-            for (int lag = 766; lag <= 772; lag++)
+            for (int lag = 0; lag <= 2048; lag++)
             {
                 double product = 0;
                 for (int i = 3000; i < 7000; i++)
                 {
                     product += output[i] * input[i - lag];
                 }
-                best = Math.Max(best, product / Math.Sqrt(outputEnergy * inputEnergy));
+                if (product > best)
+                {
+                    best = product;
+                    bestLag = lag;
+                }
             }
-            Assert.True(best > 0.98);
+            for (int i = 3000; i < 7000; i++)
+            {
+                outputEnergy += output[i] * output[i];
+                inputEnergy += input[i - bestLag] * input[i - bestLag];
+            }
+            Assert.Equal(1024, bestLag);
+            Assert.True(best / Math.Sqrt(outputEnergy * inputEnergy) > 0.99);
             Assert.Equal(0.9, Math.Sqrt(outputEnergy / inputEnergy), 1);
         }
 
