@@ -32,6 +32,11 @@ namespace cylerel.DSP
         #region Constant Q Methods
         internal float[] ConstantQ(float[] data, int binsPerOctave, float minFreq, float maxFreq, float srate)
         {
+            // The band layout and the FFT length come from the arguments.
+            constantQ = binsPerOctave;
+            loEdge = minFreq;
+            hiEdge = maxFreq;
+            fftN = data.Length;
             outN = (data.Length / 2) + 1;
             int k = outN;
             fftOut = new double[outN * 2];
@@ -52,14 +57,15 @@ namespace cylerel.DSP
             }
             Fourier.RealFFT(data, data.Length, TransformDirection.Forward);
 
-            output = new double[outN];
-            for (int i = 0; i < data.Length/2; ++i)
+            // Interleaved real and imaginary parts of outN bins; the last pair stays zero.
+            output = new double[outN * 2];
+            for (int i = 0; i < data.Length; ++i)
                 output[i] = data[i];
 
             extractFeatures();
             
 
-            return null;
+            return Array.ConvertAll(cqtOut, x => (float)x);
         }
 
         private void makeLogFreqMap(double sampleRate)
@@ -154,14 +160,13 @@ namespace cylerel.DSP
                 fftOut[j] = (real * real) + (img * img);
             }
 
-            k = 0;
             for( int i = 0; i < cqtN; i++ )
             {
-                cqtOut[i + k] = 0.0;
-                k++;
+                // Band i weighs the power spectrum with row i of CQT.
+                cqtOut[i] = 0.0;
                 for( int j = 0; j < outN; j++)
                 {
-                    cqtOut[i + k] += (CQT[k * outN + j] * fftOut[j]);
+                    cqtOut[i] += (CQT[i * outN + j] * fftOut[j]);
                 }
             }
 
@@ -288,22 +293,22 @@ namespace cylerel.DSP
             float[] win;
             // Comparing squared magnitudes against threshold² avoids a square root per entry.
             double thresholdSqr = threshold * threshold;
-            for( int k = (int)m_K; k > 0; --k )
+            for( int k = (int)m_K - 1; k >= 0; --k )
             {
-                tempKernel = new float[2 * m_spectrumSize];
-                // Window length for bin k, halving per octave; for k ≥ 1 it stays below
-                // Q·srate/minFreq, so it fits in m_spectrumSize complex slots whenever
-                // m_spectrumSize is at least that count.
+                tempKernel = new float[4 * m_spectrumSize];
+                // Window length for bin k, halving per octave; at most Q·srate/minFreq, so it fits
+                // in the m_spectrumSize complex slots that ConstantQSpectrum sizes for it.
                 uint freq = (uint)Math.Ceiling(m_Q * m_sampleRate / (m_minFreq * Math.Pow(2, (double)k / (double)m_binsPerOctave)));
                 {
                     uint i = 0;
                     for( ; i < freq; i ++ )
                     {
                         // Q full cycles over the window, which puts the kernel's centre at
-                        // minFreq·2^(k/b).
+                        // minFreq·2^(k/b); the sine is negated because the forward FFT uses
+                        // e^(+i…), so the kernel lands in the positive bins the data's real FFT holds.
                         double arg = MathUtils.TwoPi * m_Q * i / freq;
                         double cosarg = Math.Cos(arg);
-                        double sinarg = Math.Sin(arg);
+                        double sinarg = -Math.Sin(arg);
                         // Hamming window divided by its length, so long and short kernels have
                         // comparable gain.
                         double window = (0.54 - 0.46 * Math.Cos(MathUtils.TwoPi * i / freq)) / freq;
@@ -312,9 +317,10 @@ namespace cylerel.DSP
                     }
                 }
                 
-                // Complex FFT of m_spectrumSize points over the interleaved buffer; slots past the
+                // Complex FFT of 2·m_spectrumSize points, the length of the data's real FFT, so
+                // kernel and data bins are both srate/(2·m_spectrumSize) wide; slots past the
                 // window stay zero.
-                FFT(tempKernel, m_spectrumSize, TransformDirection.Forward);
+                FFT(tempKernel, 2 * m_spectrumSize, TransformDirection.Forward);
                 
                 win = tempKernel; 
 
@@ -351,9 +357,10 @@ namespace cylerel.DSP
                 double dataRe = data[i];
                 double dataIm = data[i + 1];
 
-                // Accumulates the complex product of kernel cell and spectrum entry.
-                constantQData[j] += (float)((re*dataRe) - (im*dataIm));
-                constantQData[j + 1] += (float)((re*dataIm) + (im*dataRe));
+                // Accumulates the complex product of kernel cell and spectrum entry into bin j's
+                // real and imaginary slots.
+                constantQData[2 * j] += (float)((re*dataRe) - (im*dataIm));
+                constantQData[2 * j + 1] += (float)((re*dataIm) + (im*dataRe));
             }
             return constantQData;
         }

@@ -177,11 +177,11 @@ namespace cylerel.DSP
                 y[i] *= (M - i) * oneOverM;
             }
 
-            // Rejects weak periodicity (peak under 40% of lag-0 energy) and lags above m/4,
-            // returning 0 for unvoiced frames.
-            if (y[j] / y[0] < 0.4)
-                j = 0;
+            // Rejects lags above m/4, among them j == m when the walk-down ran to the end, then
+            // weak periodicity (peak under 40% of lag-0 energy), returning 0 for unvoiced frames.
             if (j > m / (4.0f))
+                j = 0;
+            if (y[j] / y[0] < 0.4)
                 j = 0;
 
 

@@ -67,7 +67,8 @@ namespace cylerel.DSP
             // gives gain 5, so the channels end at 0.5 and 0.25.
             if (mode == ChannelsMode.Linked)
             {
-                float coefficient = level / maxSumSqr;
+                // A silent buffer has nothing to scale and keeps gain 1.
+                float coefficient = maxSumSqr > 0 ? level / maxSumSqr : 1f;
                 for (uint s = 0; s < length * channels; s++)
                 {
                     normalized[s] = data[s] * coefficient;
@@ -76,10 +77,11 @@ namespace cylerel.DSP
             else
             {
                 // Unlinked mode scales each channel on its own, so every channel ends with RMS
-                // equal to level and the original balance is not kept.
+                // equal to level and the original balance is not kept; a silent channel keeps
+                // gain 1.
                 for (uint ch = 0; ch < channels; ch++)
                 {
-                    float coefficient = level / channelRMS[ch];
+                    float coefficient = channelRMS[ch] > 0 ? level / channelRMS[ch] : 1f;
                     for (uint s = 0; s < length; s++)
                     {
                         normalized[s * channels + ch] = data[s * channels + ch] * coefficient;
@@ -293,8 +295,9 @@ namespace cylerel.DSP
             // Apply fade-in
             for (uint s = 0; s < lengthIn; s++)
             {
-                // rate runs from 0 at the first sample to exactly 1 at the last faded sample.
-                float rate = (float)s / (lengthIn - 1);
+                // rate runs from 0 at the first sample to exactly 1 at the last faded sample; a
+                // one-sample fade gets rate 0.
+                float rate = (float)s / System.Math.Max(lengthIn - 1, 1);
                 switch (curveIn)
                 {
                     case LevelCurve.Linear:
@@ -312,7 +315,7 @@ namespace cylerel.DSP
             // Apply fade-out
             for (uint s = 0; s < lengthOut; s++)
             {
-                float rate = (float)s / (lengthOut - 1);
+                float rate = (float)s / System.Math.Max(lengthOut - 1, 1);
                 // Counts back from the last sample, so the final sample gets rate 0 and the gain
                 // rises toward the interior; the same curves thus mirror into a fade-out.
                 uint index = signal.Length - 1 - s;
@@ -380,7 +383,7 @@ namespace cylerel.DSP
             {
                 // One gain per frame, applied to every channel of that frame so the channels fade
                 // together.
-                float rate = (float)s / (lengthIn - 1);
+                float rate = (float)s / System.Math.Max(lengthIn - 1, 1);
                 switch (curveIn)
                 {
                     case LevelCurve.Linear:
@@ -407,7 +410,7 @@ namespace cylerel.DSP
             // Fade-out
             for (uint s = 0; s < lengthOut; s++)
             {
-                float rate = (float)s / (lengthOut - 1);
+                float rate = (float)s / System.Math.Max(lengthOut - 1, 1);
                 // Frame index counted back from the last frame.
                 uint index = stride - 1 - s;
                 switch (curveOut)
@@ -625,7 +628,7 @@ namespace cylerel.DSP
                 // sample at each side instead of summing again.
                 if (s == 0)
                 {
-                    for (int w = 0; w <= end; w++)
+                    for (int w = 0; w <= end && w < signal.Data.Length; w++)
                     {
                         val = signal.Data[w];
                         sumSqr += val * val;
@@ -776,7 +779,7 @@ namespace cylerel.DSP
                 float sumSqr = 0f;
                 if (s == 0)
                 {
-                    for (int w = 0; w <= end; w++)
+                    for (int w = 0; w <= end && w < stride; w++)
                     {
                         // The window sums every channel, and windowLength counts samples, not
                         // frames, so the level is the RMS over all channels combined.

@@ -164,9 +164,9 @@ namespace cylerel.DSP
         {
             float[] window = new float[length];
 
-            // half is integer-divided, so for odd lengths arg runs from -1 to 1; for length 5,
-            // half = 2 and the edge values are exp(-alpha).
-            uint half = (length - 1) / 2;
+            // half is (length - 1) / 2 without rounding, so arg runs from -1 to 1 for every length;
+            // for length 5, half = 2 and the edge values are exp(-alpha).
+            float half = (length - 1) / 2.0f;
             float arg;
 
             for (int i = 0; i < length; ++i)

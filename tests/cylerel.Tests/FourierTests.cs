@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using cylerel.DSP;
 using Xunit;
 
@@ -107,6 +108,28 @@ namespace cylerel.Tests
             for (int i = 0; i < 64; i++)
             {
                 Assert.Equal(sine[i], hilbert[i], 3);
+            }
+        }
+
+        [Fact]
+        public void ConstantQ_AndConstantQSpectrum_PeakAtTheSinesBand()
+        {
+            // 12 bands an octave from 110 Hz, so 220 Hz is band 12 and 880 Hz band 36.
+            Fourier fourier = (Fourier)Activator.CreateInstance(typeof(Fourier), true);
+            foreach (int band in new[] { 12, 36 })
+            {
+                double frequency = 110 * Math.Pow(2, band / 12.0);
+
+                float[] energies = fourier.ConstantQ(Tones.Sine(frequency, 8000, 2048), 12, 110, 1760, 8000);
+                float[] spectrum = Fourier.ConstantQSpectrum(Tones.Sine(frequency, 8000, 8192), 12, 110, 1760, 8000);
+
+                Assert.Equal(band, Array.IndexOf(energies, energies.Max()));
+                float[] magnitudes = new float[spectrum.Length / 2];
+                for (int k = 0; k < magnitudes.Length; k++)
+                {
+                    magnitudes[k] = (float)Math.Sqrt(spectrum[2 * k] * spectrum[2 * k] + spectrum[2 * k + 1] * spectrum[2 * k + 1]);
+                }
+                Assert.Equal(band, Array.IndexOf(magnitudes, magnitudes.Max()));
             }
         }
     }

@@ -64,6 +64,13 @@ namespace cylerel.Tests
             Assert.Equal(new float[] { 0, 1.5f, 2, 2.5f }, residue);
             Assert.Equal((float)Math.Sqrt(12.5 / 3), power, 5);
             Assert.Equal(0f, pitch);
+
+            // A constant frame's autocorrelation falls all the way, so no pitch is found.
+            float[] constant = new float[100];
+            Array.Fill(constant, 1f);
+            residue = new float[100];
+            LPC.Analyze(constant, 1, ref coefs, ref power, ref pitch, ref residue);
+            Assert.Equal(0f, pitch);
         }
 
         [Fact]

@@ -32,6 +32,8 @@ namespace cylerel.Tests
 
             Assert.Equal(new float[] { 0.5f, 0.25f, -0.5f, -0.25f }, linked, new ToleranceComparer(1e-6));
             Assert.Equal(new float[] { 0.5f, 0.5f, -0.5f, -0.5f }, unlinked, new ToleranceComparer(1e-6));
+            // A silent channel stays silent.
+            Assert.Equal(new float[] { 0.5f, 0, -0.5f, 0 }, Processors.Normalize(new float[] { 0.1f, 0, -0.1f, 0 }, 2, Processors.ChannelsMode.Unlinked, 0.5f), new ToleranceComparer(1e-6));
             Assert.Throws<Exception>(() => Processors.Normalize(null, 2, Processors.ChannelsMode.Linked, 0.5f));
         }
 

@@ -29,6 +29,9 @@ namespace cylerel.Tests
             Assert.Equal(new float[] { 0.08f, 0.54f, 1f, 0.54f, 0.08f }, Window.CreateWindow(Window.WindowType.Hamming, 5), new ToleranceComparer(1e-6));
             float[] gaussian = Window.CreateWindow(Window.WindowType.Gaussian, 5, 2f);
             Assert.Equal((float)Math.Exp(-2), gaussian[0], 6);
+            float[] evenGaussian = Window.CreateWindow(Window.WindowType.Gaussian, 4, 2f);
+            Assert.Equal(new[] { gaussian[0], evenGaussian[1] }, new[] { evenGaussian[3], evenGaussian[2] });
+            Assert.Equal((float)Math.Exp(-2), evenGaussian[0], 6);
             Assert.Equal((float)Math.Exp(-0.5), Window.CreateWindow(Window.WindowType.Gaussian, 5)[0], 6);
             Assert.Null(Window.CreateWindow(Window.WindowType.Hamming, 5, 2f));
             Assert.Null(Window.CreateWindow(Window.WindowType.Gaussian, 5, 1f, 2f));
