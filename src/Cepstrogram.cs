@@ -275,7 +275,8 @@ namespace cylerel
 			{
 				for (int i = 0; i < current.Magnitudes.Length; i++)
 				{
-					current.Magnitudes[i] = (current.Magnitudes[i]-min)/(max-min);
+					// Equal magnitudes everywhere leave no range, and all map to 0.
+					current.Magnitudes[i] = max > min ? (current.Magnitudes[i]-min)/(max-min) : 0;
 				}
 			}
 		}

@@ -188,6 +188,10 @@ namespace cylerel
 				}					
 			}
 
+			// An all-zero frame is left unchanged.
+			if (max == 0)
+				return;
+
 			for (int i = 0; i < m_magnitudes.Length; i++)
 			{
 				m_magnitudes[i] = m_magnitudes[i] / max;

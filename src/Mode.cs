@@ -120,7 +120,7 @@ namespace cylerel
 		/// Converts the mode to its string representation.
 		/// </summary>
 		/// <returns>String representation of the mode.</returns>
-		public string ToString()
+		public override string ToString()
 		{
 			return "Frequency = " + m_frequency.ToString()+" - Damping = "+m_damping.ToString()+" - Amplitude = "+m_amplitude.ToString();
 		}

@@ -359,12 +359,13 @@ namespace cylerel
 
 		/// <summary>
 		/// Scales every sample so the RMS reaches targetRMSLevel and returns the factor used.
-		/// Example: RMS 0.5 with target 0.25 gives 0.5.
+		/// Example: RMS 0.5 with target 0.25 gives 0.5. A silent signal is left unchanged and 1 is
+		/// returned.
 		/// </summary>
 		public float NormalizeRMS( float targetRMSLevel )
 		{
 			float level = this.CalculateRMSLevel();
-			float ratio = targetRMSLevel / level;
+			float ratio = level != 0 ? targetRMSLevel / level : 1f;
 
 			for ( int i=0; i < this.m_data.Length; i++ )
 			{

@@ -576,6 +576,7 @@ namespace cylerel
 						previousPeak.phase = GetPhase(f);
 						previousPeak.binWidth = (int)(extrac - previousPeak.binPos);
 						previousPeak.binPos = pos;
+						peaks[numPeaks - 1] = previousPeak;
 					}
 					else
 					{

@@ -127,6 +127,7 @@ namespace cylerel.Tests
             Array.Sort(modes);
 
             Assert.Equal(new float[] { 3, 2, 1 }, Array.ConvertAll(modes, m => m.Amplitude));
+            Assert.Equal("Frequency = 200 - Damping = 0 - Amplitude = 3", $"{modes[0]}");
         }
     }
 }

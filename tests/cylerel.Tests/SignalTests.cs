@@ -44,6 +44,10 @@ namespace cylerel.Tests
             Assert.Equal(0.5f, signal.CalculateRMSLevel());
             Assert.Equal(0.5f, signal.NormalizeRMS(0.25f));
             Assert.Equal(0.25f, signal.CalculateRMSLevel());
+
+            Signal silence = new Signal(new float[3], 100);
+            Assert.Equal(1f, silence.NormalizeRMS(0.25f));
+            Assert.Equal(new float[3], silence.Data);
         }
     }
 }

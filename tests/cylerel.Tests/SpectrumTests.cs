@@ -126,6 +126,14 @@ namespace cylerel.Tests
             Assert.Equal(1000f, first[0].frequency, 0);
             Assert.Equal(2500f, highest[0].frequency, 0);
             Assert.Single(belowTwoKHz);
+
+            // Two equal maxima at bins 2 and 3 merge into the peak found first.
+            Spectrum flatTop = new Spectrum(new float[] { 0, 1, 2, 2, 1, 0, 0, 0 }, new float[8]);
+            flatTop.SampleRate = 14;
+            List<Spectrum.SpectralPeak> flat = flatTop.GetPeaks(0.5f, 7, 10, Spectrum.PeakPickingMethod.FirstPeaks);
+            Assert.Single(flat);
+            Assert.Equal(2.75f, flat[0].binPos);
+            Assert.Equal(2f, flat[0].magnitude);
         }
 
         [Fact]
