@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml;
 using System.Xml.Serialization;
 using cylerel.Files;
 using cylerel.Modelling.Probabililty_Distributions;
@@ -115,6 +116,15 @@ namespace cylerel.Tests
             Assert.Equal(1.5f, gauss.Mu);
             Assert.Equal(0.25f, gauss.Sigma);
             Assert.Equal(3.5f, RoundTripThroughXml(new PoissonParameters(3.5f)).Lambda);
+
+            // Each element is read past, so the next one in the document reads on.
+            XmlReader reader = XmlReader.Create(new StringReader("<list><g R=\"1\" Alpha=\"2\" /><g R=\"3\" Alpha=\"4\" /></list>"));
+            reader.ReadStartElement("list");
+            GammaParameters first = new GammaParameters();
+            GammaParameters second = new GammaParameters();
+            first.ReadXml(reader);
+            second.ReadXml(reader);
+            Assert.Equal(new float[] { 1, 2, 3, 4 }, new[] { first.R, first.Alpha, second.R, second.Alpha });
         }
 
         [Fact]

@@ -65,8 +65,11 @@ namespace cylerel.Tests
             double[] y = Apply(x, v => 2 * Math.Exp(0.3 * v));
 
             Regression model = new ExponentialModel().Regress(ref x, ref y);
+            double[] fromZero = Range(0, 1, 10);
+            double[] yFromZero = Apply(fromZero, v => 2 * Math.Exp(0.3 * v));
 
             Assert.Equal(new[] { 2.0, 0.3 }, Parameters(model), new ToleranceComparer(1e-4));
+            Assert.Equal(new[] { 2.0, 0.3 }, Parameters(new ExponentialModel().Regress(ref fromZero, ref yFromZero)), new ToleranceComparer(1e-4));
         }
 
         [Fact]
@@ -107,7 +110,7 @@ namespace cylerel.Tests
         }
 
         [Fact]
-        public void LMInvoker_GoesOnThroughSVD_WhenTheNormalMatrixIsSingular()
+        public void LMInvoker_GoesOnThroughSVD_WhenTheNormalMatrixIsSingular_AndPassesOtherFailuresOn()
         {
             // y = a x: b has no effect, so its row and column of the normal matrix are zero and
             // the LU solve finds it singular.
@@ -122,6 +125,8 @@ namespace cylerel.Tests
             new NonLinearRegression(1e-12, 50, Decomposition.LUDecomposition).LMInvoker(model);
 
             Assert.Equal(new[] { 3.0, 7.0 }, Parameters(model), new ToleranceComparer(1e-6));
+            model.RegressionDelegate = () => throw new ArithmeticException();
+            Assert.Throws<ArithmeticException>(() => new NonLinearRegression(1e-12, 50, Decomposition.LUDecomposition).LMInvoker(model));
         }
 
         [Fact]

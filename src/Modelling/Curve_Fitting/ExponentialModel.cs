@@ -66,9 +66,10 @@ namespace cylerel.Modelling.Curve_Fitting
 
             //initial code for estimating the values
             double r0 = dataY[0] - dataX[0] / dataX[dataX.Length - 1] * (dataY[dataX.Length - 1] - dataY[0]);
-            // With r0 = 0.5, the rate is ln(2/0.5)/1 ≈ 1.386. A zero first x or a zero r0 makes
-            // this start value non-finite, and the refinement then begins from NaN or infinity.
-            double rateOfChange = Math.Log(Math.Abs(dataY[0] / r0)) / dataX[0];
+            // With r0 = 0.5, the rate is ln(2/0.5)/1 ≈ 1.386. A zero first x leaves the first point
+            // at r0, so the last point gives the rate; a zero r0 makes this start value non-finite.
+            double rateOfChange = dataX[0] != 0 ? Math.Log(Math.Abs(dataY[0] / r0)) / dataX[0]
+                : Math.Log(Math.Abs(dataY[dataX.Length - 1] / r0)) / dataX[dataX.Length - 1];
 
             m_regressionParameters[0] = new Parameter(r0);
             m_regressionParameters[1] = new Parameter(rateOfChange);

@@ -96,14 +96,8 @@ namespace cylerel.Modelling.Curve_Fitting
 			MatrixNumeric matFactor2 = matJT * m_matJacobian;
 			MatrixNumeric matUpdate = null;
 
-			try
-			{
-				SingularValueDecomposition s = new SingularValueDecomposition(matFactor2);
-				matUpdate = s.SolveFor(matFactor1);
-			}
-			catch
-			{
-			}
+			SingularValueDecomposition s = new SingularValueDecomposition(matFactor2);
+			matUpdate = s.SolveFor(matFactor1);
 
 			MatrixNumeric matY = m_matRegPar0 + matUpdate;
 

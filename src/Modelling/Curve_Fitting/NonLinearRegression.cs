@@ -57,9 +57,6 @@ namespace cylerel.Modelling.Curve_Fitting
                     pastChiSquare = m_chiSquare;     
                 }
             }
-            catch
-            {
-            }
         }
 
         /// <summary>

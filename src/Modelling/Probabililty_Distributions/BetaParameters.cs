@@ -42,15 +42,12 @@ namespace cylerel.Modelling.Probabililty_Distributions
 
 		public override void ReadXml(XmlReader reader)
 		{
-			try
-			{
-				// Write and read both use the current culture, so values read back correctly only
-				// under the same decimal separator. A parse failure is swallowed and can leave
-				// alpha set while beta keeps its old value.
-				m_alpha = Convert.ToSingle(reader["Alpha"]);
-				m_beta = Convert.ToSingle(reader["Beta"]);
-			}
-			catch { }
+			// Write and read both use the current culture, so values read back correctly only
+			// under the same decimal separator; a value that does not parse throws.
+			m_alpha = Convert.ToSingle(reader["Alpha"]);
+			m_beta = Convert.ToSingle(reader["Beta"]);
+			// Moves past this element, so a document that holds it reads on after it.
+			reader.Skip();
 		}
 
 		public override void WriteXml(XmlWriter writer)

@@ -40,14 +40,11 @@ namespace cylerel.Modelling.Probabililty_Distributions
 
 		public override void ReadXml(XmlReader reader)
 		{
-			try
-			{
-				// Write and read both use the current culture. A parse failure is swallowed and
-				// can leave N set while P keeps its old value.
-				m_n = Convert.ToInt32(reader["N"]);
-				m_p = Convert.ToSingle(reader["P"]);
-			}
-			catch { }
+			// Write and read both use the current culture; a value that does not parse throws.
+			m_n = Convert.ToInt32(reader["N"]);
+			m_p = Convert.ToSingle(reader["P"]);
+			// Moves past this element, so a document that holds it reads on after it.
+			reader.Skip();
 		}
 
 		public override void WriteXml(XmlWriter writer)

@@ -247,8 +247,8 @@ namespace cylerel.Modelling.Probabililty_Distributions
 		{
 			List<Single> histogram = new List<Single>();
 
-			// Bins are half-open, lower edge included. With min 0, max 8 and 4 bins they are
-			// [0,2), [2,4), [4,6) and [6,8).
+			// Bins are half-open, lower edge included, but the last one also holds max. With min 0,
+			// max 8 and 4 bins they are [0,2), [2,4), [4,6) and [6,8].
 			Single binSize = (max - min) / nBins;
 			for (Int32 i = 1; i < nBins + 1; i++)
 			{
@@ -256,7 +256,7 @@ namespace cylerel.Modelling.Probabililty_Distributions
 
 				for (Int32 j = 0; j < data.Length; j++)
 				{
-					if (data[j] >= min + (i - 1) * binSize && data[j] < min + i * binSize)
+					if (data[j] >= min + (i - 1) * binSize && (data[j] < min + i * binSize || (i == nBins && data[j] <= max)))
 					{
 						vals++;
 					}

@@ -42,19 +42,14 @@ namespace cylerel.Modelling.Probabililty_Distributions
 		#region IXmlSerializable interface implementation
 		/// <summary>
 		/// A missing attribute reads as 0, since Convert.ToSingle treats a null string as zero. A
-		/// parse failure is swallowed, possibly after R has already been updated. Values use the
-		/// current culture on both write and read.
+		/// value that does not parse throws. Values use the current culture on both write and read.
 		/// </summary>
 		public override void ReadXml(XmlReader reader)
 		{
-			try
-			{
-				this.m_r = Convert.ToSingle(reader["R"]);
-				this.m_alpha = Convert.ToSingle(reader["Alpha"]);
-			}
-			catch
-			{
-			}
+			this.m_r = Convert.ToSingle(reader["R"]);
+			this.m_alpha = Convert.ToSingle(reader["Alpha"]);
+			// Moves past this element, so a document that holds it reads on after it.
+			reader.Skip();
 		}
 		
 		public override void WriteXml(XmlWriter writer)

@@ -38,19 +38,15 @@ namespace cylerel.Modelling.Probabililty_Distributions
 		
 		#region IXmlSerializable interface implementation
 		/// <summary>
-		/// A missing attribute reads as 0. A parse failure is swallowed, possibly after Mu has
-		/// already been updated. Parsing uses the current culture, as WriteXml does.
+		/// A missing attribute reads as 0. A value that does not parse throws. Parsing uses the
+		/// current culture, as WriteXml does.
 		/// </summary>
 		public override void ReadXml(XmlReader reader)
 		{
-			try
-			{
-				this.m_mu = Convert.ToSingle(reader["Mu"]);
-				this.m_sigma = Convert.ToSingle(reader["Sigma"]);
-			}
-			catch
-			{
-			}
+			this.m_mu = Convert.ToSingle(reader["Mu"]);
+			this.m_sigma = Convert.ToSingle(reader["Sigma"]);
+			// Moves past this element, so a document that holds it reads on after it.
+			reader.Skip();
 		}
 		
 		public override void WriteXml(XmlWriter writer)

@@ -30,18 +30,14 @@ namespace cylerel.Modelling.Probabililty_Distributions
 		
 		#region IXmlSerializable interface implementation
 		/// <summary>
-		/// A missing Lambda attribute reads as 0. A parse failure is swallowed and leaves the
-		/// previous value. Parsing uses the current culture.
+		/// A missing Lambda attribute reads as 0. A value that does not parse throws. Parsing uses
+		/// the current culture.
 		/// </summary>
 		public override void ReadXml(XmlReader reader)
 		{
-			try
-			{
-				this.m_lambda = Convert.ToSingle(reader["Lambda"]);
-			}
-			catch
-			{
-			}
+			this.m_lambda = Convert.ToSingle(reader["Lambda"]);
+			// Moves past this element, so a document that holds it reads on after it.
+			reader.Skip();
 		}
 		
 		public override void WriteXml(XmlWriter writer)
