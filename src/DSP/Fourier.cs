@@ -324,6 +324,7 @@ namespace cylerel.DSP
                 
                 win = tempKernel; 
 
+                // Only the first m_spectrumSize bins, the ones the data's real FFT holds, are read.
                 for( uint i = 0; i < 2*m_spectrumSize; i += 2 )
                 {
                     // Entries at or below the threshold are dropped and act as zero in the
