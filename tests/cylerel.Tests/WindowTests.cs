@@ -30,7 +30,8 @@ namespace cylerel.Tests
             float[] gaussian = Window.CreateWindow(Window.WindowType.Gaussian, 5, 2f);
             Assert.Equal((float)Math.Exp(-2), gaussian[0], 6);
             float[] evenGaussian = Window.CreateWindow(Window.WindowType.Gaussian, 4, 2f);
-            Assert.Equal(new[] { gaussian[0], evenGaussian[1] }, new[] { evenGaussian[3], evenGaussian[2] });
+            Assert.Equal(evenGaussian[0], evenGaussian[3]);
+            Assert.Equal(evenGaussian[1], evenGaussian[2]);
             Assert.Equal((float)Math.Exp(-2), evenGaussian[0], 6);
             Assert.Equal((float)Math.Exp(-0.5), Window.CreateWindow(Window.WindowType.Gaussian, 5)[0], 6);
             Assert.Null(Window.CreateWindow(Window.WindowType.Hamming, 5, 2f));

@@ -94,10 +94,8 @@ namespace cylerel.Modelling.Curve_Fitting
 			MatrixNumeric matJT = m_matJacobian.Transpose();
 			MatrixNumeric matFactor1 = matJT * m_matResiduals;
 			MatrixNumeric matFactor2 = matJT * m_matJacobian;
-			MatrixNumeric matUpdate = null;
-
 			SingularValueDecomposition s = new SingularValueDecomposition(matFactor2);
-			matUpdate = s.SolveFor(matFactor1);
+			MatrixNumeric matUpdate = s.SolveFor(matFactor1);
 
 			MatrixNumeric matY = m_matRegPar0 + matUpdate;
 
