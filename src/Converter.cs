@@ -23,7 +23,7 @@ namespace cylerel
 		public static float MelToHertz(float mel)
 		{
 			// Inverse of HertzToMel. Example: 1125*ln(2) ≈ 779.8 mel gives (2-1)/0.0016 = 625 Hz.
-			return (float)((Math.Exp(((float)mel)/1125.0)-1.0f))/0.0016f;
+			return (float)((Math.Exp(mel/1125.0)-1.0f))/0.0016f;
 		}
 
 		/// <summary>
@@ -46,7 +46,7 @@ namespace cylerel
 		public static float BarkToHertz(float bark)
 		{
 			// Inverse of HertzToBark. Example: 7 bark gives 650*sinh(1) ≈ 764 Hz.
-			return 650*(float)Math.Sinh(((float)bark)/7.0);
+			return 650*(float)Math.Sinh(bark/7.0);
 		}
 
 		/// <summary>
@@ -58,7 +58,7 @@ namespace cylerel
 		{			
 			// This is asinh(x) written as ln(x + sqrt(x*x + 1)), so bark = 7*asinh(Hz/650).
 			// Example: 650 Hz gives 7*ln(1 + 1.414) ≈ 6.17 bark.
-			float pom = (float)hertz/650.0f;
+			float pom = hertz/650.0f;
 			return 7.0f*(float)Math.Log(pom+Math.Sqrt(pom*pom+1.0));
 		}
         
@@ -82,7 +82,7 @@ namespace cylerel
         public static float ERBToHertz(float erb)
         {
             // Inverse of Hertz2ERB, so 6.44 ERB gives back about 229 Hz.
-            return (float)(Math.Pow(10.0, (float)erb / 21.4) - 1.0) * 229.0f;
+            return (float)(Math.Pow(10.0, erb / 21.4) - 1.0) * 229.0f;
 
         }
 
@@ -107,7 +107,7 @@ namespace cylerel
 		{
 			// Inverse of RatioToCents, computed as 10^(cents/3986.3). Example: 1200 cents gives a
 			// ratio of about 2.
-			return (float)Math.Exp((((float)cents)/3986.313417)*Math.Log(10));
+			return (float)Math.Exp((cents/3986.313417)*Math.Log(10));
 		}
 
 		/// <summary>
@@ -120,7 +120,7 @@ namespace cylerel
             // Each semitone multiplies the frequency by 2^(1/12), and note 0 is 8.1758 Hz.
             // Example: note 69 gives 8.1758*2^(69/12) ≈ 440 Hz.
             double pom = Math.Pow(2, 1.0 / 12.0);
-            return 8.1757989156f * (float)Math.Pow(pom, (float)note);
+            return 8.1757989156f * (float)Math.Pow(pom, note);
 		}
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace cylerel
         /// <returns>MIDI note number</returns>
         public static int HertzToMidi(float freq)
         {
-            float base_freq = (float)8.175798915644;
+            float base_freq = 8.175798915644f;
 
             // 1.05946309436 is 2^(1/12), so this counts semitones above 8.1758 Hz. Example: 440 Hz
             // gives 69.0.
@@ -229,7 +229,7 @@ namespace cylerel
 			{
 				if(Math.Abs(monoData[i])>max)
 				{
-					max = (float)Math.Abs(monoData[i]);
+					max = Math.Abs(monoData[i]);
 				}
 			}
 			// An all-zero mix is returned as is. Otherwise the largest absolute sample becomes 1,
@@ -294,7 +294,7 @@ namespace cylerel
             if ((data.Length % numChannels) != 0)
                 throw new Exception("The size of the data is not compatible with the number of channels.");
 
-            uint lenght = (uint)(data.Length) / (uint)(numChannels);
+            uint lenght = (uint)(data.Length) / numChannels;
             System.Collections.Generic.List<float[]> channels = new System.Collections.Generic.List<float[]>();
             for (int j = 0; j < numChannels; j++)
             {
@@ -333,7 +333,7 @@ namespace cylerel
                 // 0), and index 0 holds the step closest to lowFreq. It stays above lowFreq
                 // because i never reaches N.
                 int index = (int)(N - 1 - i);
-                erbFrequencies[index] = -(earQ * minBandwidth) + (float)Math.Exp((float)i * (-Math.Log(highFreq + earQ * minBandwidth) + Math.Log(lowFreq + earQ * minBandwidth)) / N) * (highFreq + earQ * minBandwidth);
+                erbFrequencies[index] = -(earQ * minBandwidth) + (float)Math.Exp(i * (-Math.Log(highFreq + earQ * minBandwidth) + Math.Log(lowFreq + earQ * minBandwidth)) / N) * (highFreq + earQ * minBandwidth);
                 erbBandwidth[index] = 6.23e-6f * erbFrequencies[index] * erbFrequencies[index] + 93.39e-3f * erbFrequencies[index] + 28.52f;
             }
 

@@ -228,7 +228,7 @@ namespace cylerel
 				index ++;
 				if ( offset <= m_points[index].Offset)
 				{
-					return (float)(m_points[index-1].Amplitude + (m_points[index].Amplitude-m_points[index-1].Amplitude)*(offset-m_points[index-1].Offset)/(m_points[index].Offset-m_points[index-1].Offset));
+					return m_points[index-1].Amplitude + (m_points[index].Amplitude-m_points[index-1].Amplitude)*(offset-m_points[index-1].Offset)/(m_points[index].Offset-m_points[index-1].Offset);
 				}
 			}
 
@@ -248,7 +248,7 @@ namespace cylerel
 			{
 				if (Math.Abs(current.Amplitude) > max )
 				{
-					max = (float)Math.Abs(current.Amplitude);
+					max = Math.Abs(current.Amplitude);
 				}
 			}
 

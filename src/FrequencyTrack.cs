@@ -270,7 +270,7 @@ namespace cylerel
 		{
 			// The uint offset becomes a float, so offsets above 2^24 can round onto their
 			// neighbours.
-			AddPoint(new FrequencyTrackPoint((float)offset, frequency, magnitude, width) );
+			AddPoint(new FrequencyTrackPoint(offset, frequency, magnitude, width) );
 			
 		}
 

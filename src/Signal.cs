@@ -261,9 +261,9 @@ namespace cylerel
 			{
 				// A different length allocates a new zeroed array and discards every sample.
 				// Setting the same length keeps them.
-				if ((uint)value != (uint)(m_data.Length))
+				if (value != (uint)(m_data.Length))
 				{
-					m_data = new float[(uint)value];
+					m_data = new float[value];
 				}
 			}
 		}
@@ -341,7 +341,7 @@ namespace cylerel
 			{
 				if (Math.Abs(m_data[i]) > max)
 				{
-					max = (float)(Math.Abs(m_data[i]));
+					max = Math.Abs(m_data[i]);
 				}
 			}
 

@@ -197,11 +197,11 @@ namespace cylerel
 				m_max = new float[peaks];
 				// Bucket size is ceil(length/peaks). Example: 1000 samples and 300 peaks give 4
 				// samples per peak, so the last buckets run past the end.
-				samplesPerPeak = (uint)Math.Ceiling((float)(signals[0].Length )/ (float)(peaks));
+				samplesPerPeak = (uint)Math.Ceiling((float)(signals[0].Length )/ peaks);
 
 				if ( offsetStart != 0 || offsetEnd != signals[0].Length)
 				{
-					samplesPerPeak = (uint)Math.Ceiling((float)(offsetEnd - offsetStart) / (float)numPeaks);
+					samplesPerPeak = (uint)Math.Ceiling((float)(offsetEnd - offsetStart) / numPeaks);
 					// Start is snapped down to a multiple of the bucket size, and the adjusted
 					// range is written back. Example: start 1030 with 25 samples per peak becomes
 					// 1025.

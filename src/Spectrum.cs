@@ -107,7 +107,7 @@ namespace cylerel
 		{
 			// The input is zero-padded to the next power of two before the transform; e.g. 1000
 			// samples become 1024.
-			MathUtils.ZeroPad(ref data,(int)MathUtils.NextPowerOf2(data.Length));
+			MathUtils.ZeroPad(ref data,MathUtils.NextPowerOf2(data.Length));
 
 			Spectrum toCopy = Fourier.MagnitudeSpectrum(data);
 
@@ -406,7 +406,7 @@ namespace cylerel
 		public float GetBinCenterFrequency(int bin)
 		{
 			// Adds half a step to the bin start; e.g. bin 2 with 43.07 Hz steps gives 107.67 Hz.
-			return ((float)bin * GetBinFrequencyRange()) + GetBinFrequencyRange() / 2;
+			return (bin * GetBinFrequencyRange()) + GetBinFrequencyRange() / 2;
 		}
 
 		/// <summary>
@@ -569,7 +569,7 @@ namespace cylerel
 					if ((m == p) && m > n && numPeaks > 0) //catches flat peaks (duplicates)
 					{
 						SpectralPeak previousPeak = peaks[numPeaks - 1];
-						pos = previousPeak.binPos + (float)((i + 1) - previousPeak.binPos) / 2.0f; //maintain position, just update bin no.
+						pos = previousPeak.binPos + ((i + 1) - previousPeak.binPos) / 2.0f; //maintain position, just update bin no.
 						f = (pos * m_sampleRate / 2) / (len - 1);
 						previousPeak.frequency = f;
 						previousPeak.magnitude = GetMagnitude(f);
@@ -845,7 +845,7 @@ namespace cylerel
 
 			// first interpolation point above threshold
 			if (m_magnitudes[half - 1] >= threshold)
-				return (float)m_sampleRate / 2;
+				return m_sampleRate / 2;
 
 			for (Int32 i = half - 2; i >= 0; --i)
 			{
@@ -877,11 +877,11 @@ namespace cylerel
 
 			for (Int32 i = 1; i < n - 1; ++i)
 			{
-				sig = (float)(x[i] - x[(i - 1)]) / (x[(i + 1)] - x[(i - 1)]);
+				sig = (x[i] - x[(i - 1)]) / (x[(i + 1)] - x[(i - 1)]);
 
 				p = sig * y2[(i - 1)] + 2.0f;
-				y2[i] = (float)(sig - 1.0f) / p;
-				u[i] = (float)(y[(i + 1)] - y[i]) / (x[(i + 1)] - x[i]) - (y[i] - y[(i - 1)]) / (x[i] - x[(i - 1)]);
+				y2[i] = (sig - 1.0f) / p;
+				u[i] = (y[(i + 1)] - y[i]) / (x[(i + 1)] - x[i]) - (y[i] - y[(i - 1)]) / (x[i] - x[(i - 1)]);
 				u[i] = (6.0f * u[i] / (x[(i + 1)] - x[(i - 1)]) - sig * u[(i - 1)]) / p;
 			}
 			// Boundary Conditions

@@ -60,7 +60,7 @@ namespace cylerel.DSP
             int Mm1 = M - 1;
             // An M-sample block convolved with M taps gives 2M - 1 values, and N at least that
             // avoids circular wrap; e.g. M 100 gives 199, then 256.
-            int N = (int)MathUtils.NextPowerOf2(((2 * M) - 1));
+            int N = MathUtils.NextPowerOf2(((2 * M) - 1));
 
             MathUtils.ZeroPad(ref h, N);
             Fourier.RealFFT(h, N, TransformDirection.Forward); //h now contains the DFT

@@ -70,19 +70,19 @@ namespace cylerel.DSP
 
         private void makeLogFreqMap(double sampleRate)
         {
-            double _k = (double)constantQ;
+            double _k = constantQ;
             // Ratio between neighbouring band centres, 2^(1/constantQ).
             double l = Math.Pow(2, (1 / _k));
             // Counts how many such steps fit between loEdge and hiEdge; e.g. constantQ 12 with
             // hiEdge = 4·loEdge gives log(4)/log(2^(1/12)) = 24 bands.
             cqtN = (int)(Math.Floor(Math.Log(hiEdge / loEdge) / Math.Log(l)));
             double[] freqs = new double[outN];
-            double _f = (double)fftN;
+            double _f = fftN;
             for( int i = 0; i < outN; i++ )
             {
                 // Centre frequency of FFT bin i; e.g. sampleRate 44100, fftN 1024 and i = 10 give
                 // about 430.7 Hz.
-                freqs[i] = (float)(i) * sampleRate / (float)_f;
+                freqs[i] = i * sampleRate / (float)_f;
             }
 
             double[] logfreqs = new double[cqtN];
@@ -90,7 +90,7 @@ namespace cylerel.DSP
             for( int i = 0; i < cqtN; i++)
             {
                 // loEdge·2^(i/constantQ), so every constantQ bands span one octave.
-                logfreqs[i] = loEdge * Math.Exp(Math.Log(2) * (float)i / _k);
+                logfreqs[i] = loEdge * Math.Exp(Math.Log(2) * i / _k);
                 // Bandwidth grows with frequency but is never narrower than one FFT bin spacing.
                 bw[i] = Math.Max(logfreqs[i] * (l - 1), sampleRate / (float)_f);
             }
@@ -130,7 +130,7 @@ namespace cylerel.DSP
         {
             // sqrt(2/cqtN) scaling of a DCT-II; with row 0 further scaled by sqrt(2)/2 below, the
             // rows form an orthonormal basis.
-            double coef = 1 / Math.Sqrt((float)cqtN / 2.0);
+            double coef = 1 / Math.Sqrt(cqtN / 2.0);
             dctN = cepstrum;
             // dctN + 3 rows of cqtN entries; extractFeatures reads only from row 3 onward.
             DCT = new double[cqtN * (dctN + 3)];
@@ -138,7 +138,7 @@ namespace cylerel.DSP
             {
                 for( int j = 0; j < (cqtN); j++)
                 {
-                    DCT[i * cqtN + j] = coef * Math.Cos((float)(i) * (2 * j + 1) * Math.PI / 2/ (float)cqtN);
+                    DCT[i * cqtN + j] = coef * Math.Cos((float)(i) * (2 * j + 1) * Math.PI / 2/ cqtN);
                 }
             }
 
@@ -267,7 +267,7 @@ namespace cylerel.DSP
             m_K = (uint)Math.Ceiling((m_binsPerOctave * Math.Log(maxFreq/minFreq))/ Math.Log(2));
             // The longest kernel, at minFreq, spans Q·srate/minFreq samples; e.g. Q 16.82, 44100
             // Hz and 55 Hz give 13485 before MathUtils.NextPowerOf2.
-            m_spectrumSize = (int)MathUtils.NextPowerOf2((int)(Math.Ceiling((m_Q * m_sampleRate) / m_minFreq)));
+            m_spectrumSize = MathUtils.NextPowerOf2((int)(Math.Ceiling((m_Q * m_sampleRate) / m_minFreq)));
 
             // The input is brought to 2·m_spectrumSize samples so the FFT below and the kernel
             // offsets refer to the same positions.
@@ -298,7 +298,7 @@ namespace cylerel.DSP
                 tempKernel = new float[4 * m_spectrumSize];
                 // Window length for bin k, halving per octave; at most Q·srate/minFreq, so it fits
                 // in the m_spectrumSize complex slots that ConstantQSpectrum sizes for it.
-                uint freq = (uint)Math.Ceiling(m_Q * m_sampleRate / (m_minFreq * Math.Pow(2, (double)k / (double)m_binsPerOctave)));
+                uint freq = (uint)Math.Ceiling(m_Q * m_sampleRate / (m_minFreq * Math.Pow(2, (double)k / m_binsPerOctave)));
                 {
                     uint i = 0;
                     for( ; i < freq; i ++ )
@@ -388,7 +388,7 @@ namespace cylerel.DSP
                 output[i] = 0;
                 // output[i] = Σ data[j]·cos(π·i·j/N); nothing in the loop depends on N being a
                 // power of 2, and empty input returns an empty array.
-                double t = (float)i * Math.PI / (float)data.Length;
+                double t = i * Math.PI / data.Length;
                 for (int j = 0; j < data.Length; j++)
                 {
                     output[i] += data[j] * (float)Math.Cos(t * j);
@@ -410,7 +410,7 @@ namespace cylerel.DSP
             {
                 output[i] = 0;
                 // Row 0 is always zero, since sin(0) = 0.
-                double t = (float)i * Math.PI / (float)data.Length;
+                double t = i * Math.PI / data.Length;
                 for (int j = 0; j < data.Length; j++)
                 {
                     output[i] += data[j] * (float)Math.Sin(t * j);
@@ -470,7 +470,7 @@ namespace cylerel.DSP
 
             // Number of stages, log2 rounded; fftFrameSize must be a power of 2 for the reversal
             // to be a permutation, and the buffer must hold 2·fftFrameSize floats.
-            long max = (long)((double)(Math.Log(fftFrameSize) / Math.Log(2.0)) + .5);
+            long max = (long)((Math.Log(fftFrameSize) / Math.Log(2.0)) + .5);
 
             for (k = 0, le = 2; k < max; k++)
             {
@@ -481,7 +481,7 @@ namespace cylerel.DSP
                 ur = 1.0f;
                 ui = 0.0f;
                 // le2 >> 1 is half the group's complex point count, so arg is 2π over that count.
-                arg = (float)(MathUtils.PI / (le2 >> 1));
+                arg = MathUtils.PI / (le2 >> 1);
                 wr = (float)(Math.Cos(arg));
                 // dir only flips the sign of the twiddle's imaginary part; neither direction
                 // scales the result.
@@ -569,7 +569,7 @@ namespace cylerel.DSP
         {
             float c1 = 0.5f, c2;
             // θ = 2π/N; N/2 is integer division, so N is expected to be even.
-            float theta = (float)(MathUtils.PI / (N / 2));
+            float theta = MathUtils.PI / (N / 2);
             if (direction == TransformDirection.Forward)
             {
                 c2 = -0.5f;
@@ -701,9 +701,9 @@ namespace cylerel.DSP
                 spectrum.Magnitudes[i] = (float)Math.Sqrt(MathUtils.Sqr(x) + MathUtils.Sqr(y));
                 spectrum.Phases[i] = (float)Math.Atan2(y, x);
             }
-            spectrum.Magnitudes[0] = (float)(Math.Abs(real[0]));
+            spectrum.Magnitudes[0] = Math.Abs(real[0]);
             spectrum.Phases[0] = 0;
-            spectrum.Magnitudes[length / 2] = (float)(Math.Abs(real[1]));
+            spectrum.Magnitudes[length / 2] = Math.Abs(real[1]);
             spectrum.Phases[length / 2] = 0;
 
             return spectrum;
@@ -805,7 +805,7 @@ namespace cylerel.DSP
             {
                 // Builds ceil(log2(length)) stages, but records the requested length rather than
                 // the power of 2.
-                InitializeComplexRotations((int)Math.Ceiling(Math.Log((double)length, (double)2.0)));
+                InitializeComplexRotations((int)Math.Ceiling(Math.Log(length, 2.0)));
                 m_lookupTabletLength = length;
             }
         }
@@ -989,7 +989,7 @@ namespace cylerel.DSP
 
             float filterBand = (f2 - f1) / 2;
             // Cutoff is half the bandwidth as a fraction of srate, with 501 taps.
-            double[] b = FIR.DesignLowpass((float)filterBand / srate, 501, Window.WindowType.Blackman);
+            double[] b = FIR.DesignLowpass(filterBand / srate, 501, Window.WindowType.Blackman);
 
             FIR filter = new FIR();
             filter.BCoeffs = b;
@@ -1002,7 +1002,7 @@ namespace cylerel.DSP
             // Decimation step; e.g. srate 8000 and a 900–1100 Hz band give 8000/200 = 40 before
             // MathUtils.PreviousPowerOf2. f2 must exceed f1.
             int numSamples = (int)(Math.Floor(srate / Bandwith));
-            numSamples = (int)(MathUtils.PreviousPowerOf2(numSamples));
+            numSamples = MathUtils.PreviousPowerOf2(numSamples);
             Complex[] final = new Complex[numBins];
             // (numBins - 1)·numSamples must stay below x.Length, and numBins must be a power of 2
             // for the FFT.
@@ -1044,7 +1044,7 @@ namespace cylerel.DSP
             }
 
             float filterBand = (f2 - f1) / 2;
-            double[] b = FIR.DesignLowpass((float)filterBand / srate, 501, Window.WindowType.Blackman);
+            double[] b = FIR.DesignLowpass(filterBand / srate, 501, Window.WindowType.Blackman);
 
             FIR filter = new FIR();
             filter.BCoeffs = b;
@@ -1054,7 +1054,7 @@ namespace cylerel.DSP
 
             float Bandwith = filterBand * 2;
             int numSamples = (int)(Math.Floor(srate / Bandwith));
-            numSamples = (int)(MathUtils.PreviousPowerOf2(numSamples));
+            numSamples = MathUtils.PreviousPowerOf2(numSamples);
             // e.g. 4096 samples with a step of 32 give 128 bins; the FFT needs this count to be a
             // power of 2.
             uint numBins = (uint)(x.Length / numSamples);

@@ -599,7 +599,7 @@ namespace cylerel.DSP
                     g2 = g * g;
                     h = g2 - 2.0f * f / b;
 
-                    sq = (float)(M - 1) * ((float)M * h - g2);
+                    sq = (M - 1) * (M * h - g2);
                     sq = sq.GetSquareRoot();
 
                     gp = g + sq; /* complex add */

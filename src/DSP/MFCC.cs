@@ -179,7 +179,7 @@ namespace cylerel.DSP
 
             for (int i = m_lowIndex; i <= m_highIndex; i++)
             {
-                float sqr = (float)specMag[i];
+                float sqr = specMag[i];
 
                 // Skips Pow for the plain magnitude case; power 2 gives a power spectrum.
                 if (power != 1.0f)
@@ -236,8 +236,8 @@ namespace cylerel.DSP
                 }
             }
 
-            piALen = (float)Math.PI / (float)len;
-            sqrt2LenDiv = (float)Math.Sqrt(2.0 / (float)len);
+            piALen = (float)Math.PI / len;
+            sqrt2LenDiv = (float)Math.Sqrt(2.0 / len);
             argM = 0.0f;
 
             //Type II DCT as dictated by Davis-Mermelstein/HTK

@@ -131,7 +131,7 @@ namespace cylerel.DSP
                 throw new System.Exception("The signal is null.");
             }
 
-            float originalDuration = (float)signal.Data.Length / signal.SampleRate;
+            float originalDuration = signal.Data.Length / signal.SampleRate;
 
             // Equality passes and crops nothing, while RemoveFixedAmounts requires the signal to
             // be strictly longer than both amounts together.
@@ -197,7 +197,7 @@ namespace cylerel.DSP
             uint stride = (uint)data.Length / channels;
             // stride is the number of frames, so durations are measured per channel rather than
             // over the total sample count.
-            float originalDuration = (float)stride / sampleRate;
+            float originalDuration = stride / sampleRate;
 
             // Test if duration must be shorter than original
             if (mode == CroppingMode.EnsureGivenDuration && maxDuration > originalDuration)
@@ -277,7 +277,7 @@ namespace cylerel.DSP
                 throw new System.Exception("Durations must be greater or equal to 0.");
             }
 
-            float originalDuration = (float)signal.Data.Length / signal.SampleRate;
+            float originalDuration = signal.Data.Length / signal.SampleRate;
 
             // A fade as long as the whole signal is accepted. The two fades are not checked
             // against each other; where they overlap, a sample gets both gains multiplied
@@ -365,7 +365,7 @@ namespace cylerel.DSP
             }
 
             uint stride = (uint)data.Length / channels;
-            float originalDuration = (float)stride / sampleRate;
+            float originalDuration = stride / sampleRate;
 
             if (durationIn > originalDuration || durationOut > originalDuration)
             {
@@ -478,7 +478,7 @@ namespace cylerel.DSP
                 throw new System.Exception("The signal is null.");
             }
 
-            float originalDuration = (float)signal.Data.Length / signal.SampleRate;
+            float originalDuration = signal.Data.Length / signal.SampleRate;
 
             // Equality passes and pads nothing.
             if (mode == PaddingMode.EnforceMinDuration && minDuration < originalDuration)
@@ -538,7 +538,7 @@ namespace cylerel.DSP
 
             // Set up variables
             uint stride = (uint)data.Length / channels;
-            float originalDuration = (float)stride / sampleRate;
+            float originalDuration = stride / sampleRate;
 
             // Test if duration must be longer than original
             if (mode == PaddingMode.EnforceMinDuration && minDuration < originalDuration)
@@ -698,7 +698,7 @@ namespace cylerel.DSP
                 // measured against minSamples here.
                 if (signal.Data.Length - cutBegin >= minSamples)
                 {
-                    newLength -= (int)(signal.Data.Length - cutBegin);
+                    newLength -= signal.Data.Length - cutBegin;
                 }
                 else
                 {

@@ -81,7 +81,7 @@ namespace cylerel.DSP
             stepSize = fftFrameSize / osamp;
             freqPerBin = sampleRate / (double)fftFrameSize;
             // Phase that a sinusoid centred on bin 1 advances per hop; bin k expects k times this.
-            expct = 2.0 * System.Math.PI * (double)stepSize / (double)fftFrameSize;
+            expct = 2.0 * System.Math.PI * stepSize / fftFrameSize;
             inFifoLatency = fftFrameSize - stepSize;
             // Starting gRover at inFifoLatency makes gRover - inFifoLatency index gOutFIFO from 0.
             // A frame's first stepSize outputs come from input one whole frame earlier, so output
@@ -125,7 +125,7 @@ namespace cylerel.DSP
                     for (k = 0; k < fftFrameSize; k++)
                     {
                         // Hann window.
-                        window = -.5 * System.Math.Cos(2.0 * System.Math.PI * (double)k / (double)fftFrameSize) + .5;
+                        window = -.5 * System.Math.Cos(2.0 * System.Math.PI * k / fftFrameSize) + .5;
                         gFFTworksp[2 * k] = (float)(gInFIFO[k] * window);
                         gFFTworksp[2 * k + 1] = 0f;
                     }
@@ -151,7 +151,7 @@ namespace cylerel.DSP
                         gLastPhase[k] = (float)phase;
 
                         /* subtract expected phase difference */
-                        tmp -= (double)k * expct;
+                        tmp -= k * expct;
 
                         /* map delta phase into +/- Pi interval */
                         qpd = (long)(tmp / System.Math.PI);
@@ -159,13 +159,13 @@ namespace cylerel.DSP
                         // pi*qpd leaves tmp within about +/-pi.
                         if (qpd >= 0) qpd += qpd & 1;
                         else qpd -= qpd & 1;
-                        tmp -= System.Math.PI * (double)qpd;
+                        tmp -= System.Math.PI * qpd;
 
                         /* get deviation from bin frequency from the +/- Pi interval */
-                        tmp = (double)osamp * tmp / (2.0 * System.Math.PI);
+                        tmp = osamp * tmp / (2.0 * System.Math.PI);
 
                         /* compute the k-th partials' true frequency */
-                        tmp = (double)k * freqPerBin + tmp * freqPerBin;
+                        tmp = k * freqPerBin + tmp * freqPerBin;
 
                         /* store magnitude and true frequency in analysis arrays */
                         gAnaMagn[k] = (float)magn;
@@ -197,16 +197,16 @@ namespace cylerel.DSP
                         tmp = synFreq[k];
 
                         /* subtract bin mid frequency */
-                        tmp -= (double)k * freqPerBin;
+                        tmp -= k * freqPerBin;
 
                         /* get bin deviation from freq deviation */
                         tmp /= freqPerBin;
 
                         /* take osamp into account */
-                        tmp = 2.0 * System.Math.PI * tmp / (double)osamp;
+                        tmp = 2.0 * System.Math.PI * tmp / osamp;
 
                         /* add the overlap phase advance back in */
-                        tmp += (double)k * expct;
+                        tmp += k * expct;
 
                         /* accumulate delta phase to get bin phase */
                         gSumPhase[k] += (float)tmp;
@@ -231,7 +231,7 @@ namespace cylerel.DSP
                     /* do windowing and add to output accumulator */
                     for (k = 0; k < fftFrameSize; k++)
                     {
-                        window = -.5 * System.Math.Cos(2.0 * System.Math.PI * (double)k / (double)fftFrameSize) + .5;
+                        window = -.5 * System.Math.Cos(2.0 * System.Math.PI * k / fftFrameSize) + .5;
                         // Dividing by fftFrameSize2*osamp compensates for the transform gain and
                         // for the osamp overlapping windows summed here.
                         gOutputAccum[k] += (float)(2.0 * window * gFFTworksp[2 * k] / (fftFrameSize2 * osamp));

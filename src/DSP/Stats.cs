@@ -51,7 +51,7 @@ namespace cylerel.DSP
             int n = data.Length;
 
             for (int i = 0; i < n; i++)
-                retVal = retVal + (float) Math.Abs((data[i] - m));
+                retVal = retVal + Math.Abs((data[i] - m));
 
             retVal = retVal / n;
 

@@ -254,8 +254,8 @@ namespace cylerel.DSP
                     jf = (uint)(i + nmod + m_wfilt.joff);
                     for (uint k = 0; k < m_wfilt.ncof; k++)
                     {
-                        jr = n1 & (ni + (uint)k);                       
-                        j = n1 & (jf + (uint)k);
+                        jr = n1 & (ni + k);                       
+                        j = n1 & (jf + k);
                         // Smooth coefficients fill the first half of b and detail coefficients the
                         // second half.
                         b[ii] += m_wfilt.cc[k] * a[j];
@@ -271,8 +271,8 @@ namespace cylerel.DSP
                 {
                     // The smooth and detail values for this pair are read once, before the inner
                     // loop scatters them.
-                    float ai = (float)a[ii];
-                    float ai1 = (float)a[ii + nh];
+                    float ai = a[ii];
+                    float ai1 = a[ii + nh];
 
                     //	Transpose of the forward transform
                     ni = (uint)(i + nmod + m_wfilt.ioff);

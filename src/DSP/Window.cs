@@ -121,7 +121,7 @@ namespace cylerel.DSP
 
             for (uint i = 0; i < n; ++i)
             {
-                r = ((float)i - alpha * half) / (alpha * half);
+                r = (i - alpha * half) / (alpha * half);
                 window[i] = 0.5f * (1.0f + (float)Math.Cos(Math.PI * r));
                 // Each taper value is mirrored to the other end, so the window is symmetric.
                 window[length - i - 1] = window[i];
@@ -171,7 +171,7 @@ namespace cylerel.DSP
 
             for (int i = 0; i < length; ++i)
             {
-                arg = ((float)i - half) / half;
+                arg = (i - half) / half;
                 window[i] = (float)Math.Exp(-alpha * arg * arg);
             }
             return window;
@@ -286,7 +286,7 @@ namespace cylerel.DSP
 
             for (uint i = 0; i < length; ++i)
             {
-                arg = ((float)i - half) / half;
+                arg = (i - half) / half;
                 // The argument shrinks to zero at the edges, so the edge value is 1 / I0(alpha)
                 // and the centre value is 1.
                 alpha2 = alpha * (float)Math.Sqrt(1 - arg * arg);
@@ -434,7 +434,7 @@ namespace cylerel.DSP
             
             for (uint i = 0; i < length; ++i)
             {
-                window[i] = 1.0f - (float)Math.Abs(((float)(2 * i) - last) / (float)lplus1);
+                window[i] = 1.0f - Math.Abs(((float)(2 * i) - last) / lplus1);
             }
             
             return window;

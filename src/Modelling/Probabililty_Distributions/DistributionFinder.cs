@@ -283,7 +283,7 @@ namespace cylerel.Modelling.Probabililty_Distributions
 			{
 				if (data[i] != 0)
 				{
-					min = (Single)Math.Min(min, Math.Abs(data[i]));
+					min = Math.Min(min, Math.Abs(data[i]));
 				}
 			}
 

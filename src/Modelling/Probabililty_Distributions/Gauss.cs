@@ -34,7 +34,7 @@ namespace cylerel.Modelling.Probabililty_Distributions
 			Single m = p.Mu;
 
 			Single con = 1 / s / (Single)Math.Sqrt(2 * Math.PI);
-			exp = (Single)((x - m) * (x - m) / (2 * (s * s)));
+			exp = (x - m) * (x - m) / (2 * (s * s));
 			return (con * (Single)Math.Exp(-exp));
 		}
 		#endregion

@@ -10,7 +10,7 @@ namespace cylerel.Modelling.Probabililty_Distributions
 	{
 		public static Single Mean(ref Single[] data)
 		{
-			Int32 n = (Int32)data.Length;
+			Int32 n = data.Length;
 			Single sum = 0.0f;
 			
 			for (Int32 i = 0; i < n; i++)
@@ -24,7 +24,7 @@ namespace cylerel.Modelling.Probabililty_Distributions
 
 		public static Single Variance(ref Single[] data)
 		{
-			Int32 n = (Int32)data.Length;
+			Int32 n = data.Length;
 			Single sum = 0.0f;
 			Single mean = Mean(ref data);
 			
