@@ -325,7 +325,6 @@ namespace cylerel
             float minBandwidth = 24.7f;
 
             float[] erbFrequencies = new float[N];
-            float[] erbBandwidth = new float[N];
 
             for (uint i = 0; i < N; i++)
             {
@@ -334,7 +333,6 @@ namespace cylerel
                 // because i never reaches N.
                 int index = (int)(N - 1 - i);
                 erbFrequencies[index] = -(earQ * minBandwidth) + (float)Math.Exp(i * (-Math.Log(highFreq + earQ * minBandwidth) + Math.Log(lowFreq + earQ * minBandwidth)) / N) * (highFreq + earQ * minBandwidth);
-                erbBandwidth[index] = 6.23e-6f * erbFrequencies[index] * erbFrequencies[index] + 93.39e-3f * erbFrequencies[index] + 28.52f;
             }
 
             return erbFrequencies;

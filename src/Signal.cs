@@ -371,7 +371,6 @@ namespace cylerel
 			{
 				this.m_data[i] *= ratio;
 			}
-			this.CalculateRMSLevel();
 
 			return ratio; 
 		}

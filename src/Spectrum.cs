@@ -775,7 +775,6 @@ namespace cylerel
 			y[2] = m_magnitudes[higherBin];
 
 			PolynomialModel poly = new PolynomialModel();
-			BestFit bf = new BestFit();
 
 			// A second-order fit through exactly three points is the parabola through them.
 			poly.Regress(ref x,ref y,2);

@@ -38,22 +38,19 @@ namespace cylerel.DSP
             hiEdge = maxFreq;
             fftN = data.Length;
             outN = (data.Length / 2) + 1;
-            int k = outN;
             fftOut = new double[outN * 2];
             // makeLogFreqMap reads outN, so outN has to be set before this call.
             makeLogFreqMap(srate);
-            int j = cqtN;
             cqtOut = new double[cqtN];
             
             if (chromagram != 0)
             {
-                int m = constantQ;
+                // The chromagram folds the bands in extractFeatures and needs no table here.
             }
             else if (cepstrum != 0)
             {
                 // makeDCT needs cqtN, which makeLogFreqMap sets just above.
                 makeDCT();
-                int l = dctN;
             }
             Fourier.RealFFT(data, data.Length, TransformDirection.Forward);
 
@@ -283,14 +280,12 @@ namespace cylerel.DSP
             // All kernel inputs are static fields reassigned above, so the kernel is rebuilt on
             // every call.
             BuildSparseKernel(0.00054);
-            float[] output = ConstantQTransform(data);
-            return output;
+            return ConstantQTransform(data);
         }
 
         private static void BuildSparseKernel(double threshold)
         {
             float[] tempKernel;
-            float[] win;
             // Comparing squared magnitudes against threshold² avoids a square root per entry.
             double thresholdSqr = threshold * threshold;
             for( int k = (int)m_K - 1; k >= 0; --k )
@@ -321,22 +316,20 @@ namespace cylerel.DSP
                 // kernel and data bins are both srate/(2·m_spectrumSize) wide; slots past the
                 // window stay zero.
                 FFT(tempKernel, 2 * m_spectrumSize, TransformDirection.Forward);
-                
-                win = tempKernel; 
 
                 // Only the first m_spectrumSize bins, the ones the data's real FFT holds, are read.
                 for( uint i = 0; i < 2*m_spectrumSize; i += 2 )
                 {
                     // Entries at or below the threshold are dropped and act as zero in the
                     // transform.
-                    if( MathUtils.Sqr(win[i]) + MathUtils.Sqr(win[i+1]) > thresholdSqr)
+                    if( MathUtils.Sqr(tempKernel[i]) + MathUtils.Sqr(tempKernel[i+1]) > thresholdSqr)
                     {
                         SparseKernelCell cell;
                         cell.I = i;
                         cell.J = (uint)k;
                         // Stored conjugated and scaled by 1/m_spectrumSize.
-                        cell.Real = (win[i]) / m_spectrumSize;
-                        cell.Imag = (-win[i+1]) / m_spectrumSize;
+                        cell.Real = (tempKernel[i]) / m_spectrumSize;
+                        cell.Imag = (-tempKernel[i+1]) / m_spectrumSize;
                         m_sparseKernel.Add(cell);
                     }
                 }
@@ -346,7 +339,6 @@ namespace cylerel.DSP
         private static float[] ConstantQTransform(float[] fftData)
         {
             float[] constantQData = new float[2 * m_K];
-            float[] data = fftData;
             foreach( SparseKernelCell cell in m_sparseKernel )
             {
                 uint j = cell.J;
@@ -355,8 +347,8 @@ namespace cylerel.DSP
                 double im = cell.Imag;
 
                 // Real and imaginary parts at the cell's offset.
-                double dataRe = data[i];
-                double dataIm = data[i + 1];
+                double dataRe = fftData[i];
+                double dataIm = fftData[i + 1];
 
                 // Accumulates the complex product of kernel cell and spectrum entry into bin j's
                 // real and imaginary slots.
@@ -824,7 +816,6 @@ namespace cylerel.DSP
         /// </summary>
         private static void InitializeComplexRotations(int levels)
         {
-            int stages = levels;
             // Row 0 stays null because stages start at 1; column 0 holds e^(+iπa/previous) and
             // column 1 e^(-iπa/previous).
             m_uRLookup = new double[levels + 1, 2][];
@@ -832,7 +823,7 @@ namespace cylerel.DSP
             m_uRLookupF = new float[levels + 1, 2][];
             m_uILookupF = new float[levels + 1, 2][];
             int length = 1;
-            for( int stage = 1; stage <= stages; stage++)
+            for( int stage = 1; stage <= levels; stage++)
             {
                 int previous = length;
                 length <<= 1;
@@ -849,11 +840,10 @@ namespace cylerel.DSP
                 m_uRLookupF[stage, 0] = new float[previous];
                 m_uILookupF[stage, 0] = new float[previous];
 
-                double temp;
                 for( int i = 0;  i < previous; i++)
                 {
-                    m_uRLookupF[stage, 0][i] = (float)(m_uRLookup[stage, 0][i] = temp = rr);
-                    m_uILookupF[stage, 0][i] = (float)(m_uILookup[stage, 0][i] = temp = ri);
+                    m_uRLookupF[stage, 0][i] = (float)(m_uRLookup[stage, 0][i] = rr);
+                    m_uILookupF[stage, 0][i] = (float)(m_uILookup[stage, 0][i] = ri);
 
                     // Each root comes from the previous one by rotation, not a fresh cos/sin, so
                     // error grows with a.
@@ -873,8 +863,8 @@ namespace cylerel.DSP
 
                 for(int i = 0; i < previous; i++)
                 {
-                    m_uRLookupF[stage, 1][i] = (float)(m_uRLookup[stage, 1][i] = temp = rrr);
-                    m_uILookupF[stage, 1][i] = (float)(m_uILookup[stage, 1][i] = temp = rri);
+                    m_uRLookupF[stage, 1][i] = (float)(m_uRLookup[stage, 1][i] = rrr);
+                    m_uILookupF[stage, 1][i] = (float)(m_uILookup[stage, 1][i] = rri);
 
                     double old_re = rrr * cns + rri * cnr;
                     rrr = rrr * cnr - rri * cns;
@@ -903,9 +893,7 @@ namespace cylerel.DSP
             // 256 and srate 8000: 1010 Hz gives 32.82, bin 32, and 1020 Hz gives 33.14, bin 33.
             int k = (int)(0.5 + N * freq / srate);  //floor
             float w = 2 * MathUtils.PI * k / N;
-            float omega = w;
-            float sin = (float)Math.Sin(omega);
-            float cos = (float)Math.Cos(omega);
+            float cos = (float)Math.Cos(w);
             float coef = 2.0f * cos;
             float Q1 = 0;
             float Q2 = 0;

@@ -169,12 +169,11 @@ namespace cylerel.DSP
             }
 
             float oneOverM = 1.0f / m;
-            int M = m;
             for (int i = 0; i < m; i++)
             {
                 // Biased taper: lag i is scaled by (m-i)/m, so y[0] is unchanged and later lags
                 // shrink linearly.
-                y[i] *= (M - i) * oneOverM;
+                y[i] *= (m - i) * oneOverM;
             }
 
             // Rejects lags above m/4, among them j == m when the walk-down ran to the end, then

@@ -56,8 +56,6 @@ namespace cylerel.Modelling.Curve_Fitting
             m_data = Helper.MergeArrays(ref dataX, ref dataY);//Merge data for ease of regressions.
 
             double max = Helper.Max(ref dataY);
-            double mean = Helper.Mean(ref dataY);
-            double min = Helper.Min(ref dataY);
             double b = 0.0;
 
             //initial code for estimating the values

@@ -51,8 +51,6 @@ namespace cylerel.Modelling.Curve_Fitting
             m_data = Helper.MergeArrays(ref dataX, ref dataY);//Merge data for ease of regressions.
 
             double max = Helper.Max(ref dataY);
-            double mean = Helper.Mean(ref dataY);
-            double min = Helper.Min(ref dataY);
 
             //intial code for estimating the values
             m_regressionParameters[0] = new Parameter(max * 1.1);
