@@ -58,8 +58,8 @@ namespace cylerel
 		{			
 			// This is asinh(x) written as ln(x + sqrt(x*x + 1)), so bark = 7*asinh(Hz/650).
 			// Example: 650 Hz gives 7*ln(1 + 1.414) ≈ 6.17 bark.
-			float pom = hertz/650.0f;
-			return 7.0f*(float)Math.Log(pom+Math.Sqrt(pom*pom+1.0));
+			float ratio = hertz/650.0f;
+			return 7.0f*(float)Math.Log(ratio+Math.Sqrt(ratio*ratio+1.0));
 		}
         
         /// <summary>
@@ -119,8 +119,8 @@ namespace cylerel
 		{
             // Each semitone multiplies the frequency by 2^(1/12), and note 0 is 8.1758 Hz.
             // Example: note 69 gives 8.1758*2^(69/12) ≈ 440 Hz.
-            double pom = Math.Pow(2, 1.0 / 12.0);
-            return 8.1757989156f * (float)Math.Pow(pom, note);
+            double semitoneRatio = Math.Pow(2, 1.0 / 12.0);
+            return 8.1757989156f * (float)Math.Pow(semitoneRatio, note);
 		}
 
         /// <summary>
@@ -294,14 +294,14 @@ namespace cylerel
             if ((data.Length % numChannels) != 0)
                 throw new Exception("The size of the data is not compatible with the number of channels.");
 
-            uint lenght = (uint)(data.Length) / numChannels;
+            uint length = (uint)(data.Length) / numChannels;
             System.Collections.Generic.List<float[]> channels = new System.Collections.Generic.List<float[]>();
             for (int j = 0; j < numChannels; j++)
             {
-                channels.Add(new float[lenght]);
+                channels.Add(new float[length]);
             }
 
-            for (int i = 0; i < lenght; i++)
+            for (int i = 0; i < length; i++)
             {
                 for (int j = 0; j < numChannels; j++)
                 {

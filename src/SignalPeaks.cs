@@ -69,12 +69,12 @@ namespace cylerel
 		public SignalPeaks( Signal signal, uint numPeaks )
 		{
 			// Start 0 with end equal to the length selects the whole signal.
-			uint numSamples = 0;
+			uint startSample = 0;
 			uint endSample = signal.Length;
 			
 			// On invalid input, zero-filled arrays of numPeaks are used, so Min and Max are never
 			// null after this constructor.
-			if (!InitFromSignalRange(new Signal[]{signal}, numPeaks, ref numSamples, ref endSample))
+			if (!InitFromSignalRange(new Signal[]{signal}, numPeaks, ref startSample, ref endSample))
 			{
 				m_min = new float[numPeaks];
 				m_max = new float[numPeaks];

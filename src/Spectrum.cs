@@ -555,15 +555,15 @@ namespace cylerel
 				if ((m >= p) && (m >= n) && (m > magThreshold))
 				{
 					//make sure that the peak has ended
-					int extrac = i + 1;
+					int centreBin = i + 1;
 					if (numPeaks > 0 && peaks[numPeaks - 1].binWidth == 0)
 					{
 						SpectralPeak previousPeak = peaks[numPeaks - 1];
 						int previousPeakBinPos = (int)((previousPeak.frequency * 2 * (len - 1)) / m_sampleRate);
-						int previousPeakBinWidth = curBinWidth - (int)((extrac - previousPeakBinPos) / 2.0);
+						int previousPeakBinWidth = curBinWidth - (int)((centreBin - previousPeakBinPos) / 2.0);
 						previousPeak.binWidth = previousPeakBinWidth;
 						peaks[numPeaks - 1] = previousPeak;
-						curBinWidth = (int)((extrac - previousPeakBinPos) / 2.0);
+						curBinWidth = (int)((centreBin - previousPeakBinPos) / 2.0);
 					}
 
 					if ((m == p) && m > n && numPeaks > 0) //catches flat peaks (duplicates)
@@ -574,7 +574,7 @@ namespace cylerel
 						previousPeak.frequency = f;
 						previousPeak.magnitude = GetMagnitude(f);
 						previousPeak.phase = GetPhase(f);
-						previousPeak.binWidth = (int)(extrac - previousPeak.binPos);
+						previousPeak.binWidth = (int)(centreBin - previousPeak.binPos);
 						previousPeak.binPos = pos;
 						peaks[numPeaks - 1] = previousPeak;
 					}
@@ -587,7 +587,7 @@ namespace cylerel
 						float offset = 0.5f * ((p - n) / (p - (2.0f * m) + n));
 
 						//position of peak in bin
-						pos = extrac + offset;
+						pos = centreBin + offset;
 						//adjust position
 						f = (pos * m_sampleRate / 2) / (len - 1);
 
@@ -780,28 +780,28 @@ namespace cylerel
 			poly.Regress(ref x,ref y,2);
 
 			//now track along the polynomial for our target amp, starting at the peak
-			float xhat = 0;
-			float yhat = 0;
-			// Steps 1 Hz at a time up to 20000 Hz. xhat receives the fitted amplitude and yhat the
-			// frequency offset at which it first reaches targetAmp.
+			float fittedAmp = 0;
+			float halfWidth = 0;
+			// Steps 1 Hz at a time up to 20000 Hz. halfWidth receives the frequency offset at which
+			// fittedAmp first reaches targetAmp.
 			for (float i = peak.frequency; i < 20000; i++)
 			{
-				poly.FittedValue(i, ref xhat);
+				poly.FittedValue(i, ref fittedAmp);
 
-				if (xhat <= targetAmp)
+				if (fittedAmp <= targetAmp)
 				{
-					yhat = i - peak.frequency;
+					halfWidth = i - peak.frequency;
 					break;
 				}
 			}
 
-			//check if yhat is 0, yhat is the offset from the center
-			if (yhat == 0)
+			//check if halfWidth is 0, halfWidth is the offset from the center
+			if (halfWidth == 0)
 				return null;
 
 			// The half-width is mirrored on both sides, so the band is symmetric; e.g. a peak at
-			// 1000 Hz with yhat 25 gives {975, 1025}.
-			return new float[] { peak.frequency-yhat,peak.frequency+yhat };
+			// 1000 Hz with halfWidth 25 gives {975, 1025}.
+			return new float[] { peak.frequency-halfWidth,peak.frequency+halfWidth };
 		}
 
 		/// <summary>
@@ -812,13 +812,13 @@ namespace cylerel
 		public float GetMinExtent(float threshold)
 		{
 			float delta = 0.0f;
-			Int32 half = m_magnitudes.Length;
+			Int32 numBins = m_magnitudes.Length;
 
 			// first interpolation point below threshold
 			if (m_magnitudes[0] >= threshold)
 				return 0;
 
-			for (Int32 i = 1; i < half; ++i)
+			for (Int32 i = 1; i < numBins; ++i)
 			{
 				if (m_magnitudes[i - 1] < threshold && m_magnitudes[i] >= threshold)
 				{
@@ -840,13 +840,13 @@ namespace cylerel
 		public float GetMaxExtent(float threshold)
 		{
 			float delta = 0.0f;
-			Int32 half = m_magnitudes.Length;
+			Int32 numBins = m_magnitudes.Length;
 
 			// first interpolation point above threshold
-			if (m_magnitudes[half - 1] >= threshold)
+			if (m_magnitudes[numBins - 1] >= threshold)
 				return m_sampleRate / 2;
 
-			for (Int32 i = half - 2; i >= 0; --i)
+			for (Int32 i = numBins - 2; i >= 0; --i)
 			{
 				if (m_magnitudes[i] >= threshold && m_magnitudes[i + 1] < threshold)
 				{

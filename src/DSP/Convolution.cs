@@ -72,11 +72,11 @@ namespace cylerel.DSP
             float[] Xk = new float[N];
             // Carries the M - 1 tail samples of one block into the next.
             float[] Yk = new float[Mm1];
-            bool flag = false;
+            bool lastBlock = false;
             int j = 0;
             int l = 0;
             int position = 0;
-            while( !flag )
+            while( !lastBlock )
             {
                 float[] temp = new float[N];
                 position = 0;
@@ -86,7 +86,7 @@ namespace cylerel.DSP
                     // A short block means x is used up; it is still processed, and then the loop
                     // ends.
                     if(position != M)
-                        flag = true;
+                        lastBlock = true;
 
                 Fourier.RealFFT(temp, N, TransformDirection.Forward);
                 cmult(Xk, h, temp, N);  //X*H

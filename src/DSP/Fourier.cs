@@ -67,19 +67,19 @@ namespace cylerel.DSP
 
         private void makeLogFreqMap(double sampleRate)
         {
-            double _k = constantQ;
+            double bandsPerOctave = constantQ;
             // Ratio between neighbouring band centres, 2^(1/constantQ).
-            double l = Math.Pow(2, (1 / _k));
+            double bandRatio = Math.Pow(2, (1 / bandsPerOctave));
             // Counts how many such steps fit between loEdge and hiEdge; e.g. constantQ 12 with
             // hiEdge = 4·loEdge gives log(4)/log(2^(1/12)) = 24 bands.
-            cqtN = (int)(Math.Floor(Math.Log(hiEdge / loEdge) / Math.Log(l)));
+            cqtN = (int)(Math.Floor(Math.Log(hiEdge / loEdge) / Math.Log(bandRatio)));
             double[] freqs = new double[outN];
-            double _f = fftN;
+            double fftLength = fftN;
             for( int i = 0; i < outN; i++ )
             {
                 // Centre frequency of FFT bin i; e.g. sampleRate 44100, fftN 1024 and i = 10 give
                 // about 430.7 Hz.
-                freqs[i] = i * sampleRate / (float)_f;
+                freqs[i] = i * sampleRate / (float)fftLength;
             }
 
             double[] logfreqs = new double[cqtN];
@@ -87,9 +87,9 @@ namespace cylerel.DSP
             for( int i = 0; i < cqtN; i++)
             {
                 // loEdge·2^(i/constantQ), so every constantQ bands span one octave.
-                logfreqs[i] = loEdge * Math.Exp(Math.Log(2) * i / _k);
+                logfreqs[i] = loEdge * Math.Exp(Math.Log(2) * i / bandsPerOctave);
                 // Bandwidth grows with frequency but is never narrower than one FFT bin spacing.
-                bw[i] = Math.Max(logfreqs[i] * (l - 1), sampleRate / (float)_f);
+                bw[i] = Math.Max(logfreqs[i] * (bandRatio - 1), sampleRate / (float)fftLength);
             }
 
             double w = 0.5475; //magic            
@@ -99,12 +99,12 @@ namespace cylerel.DSP
             for( int i = 0; i < cqtN; i++)
             {
                 l2norm[i] = 0.0;
-                double _c = 1 / (w * bw[i]);
+                double inverseWidth = 1 / (w * bw[i]);
                 for( int j = 0; j < outN; j++ )
                 {
                     // Gaussian weight of FFT bin j for band i, with a width proportional to that
                     // band's bandwidth.
-                    double x = (logfreqs[i] - freqs[j]) * _c;
+                    double x = (logfreqs[i] - freqs[j]) * inverseWidth;
                     x = Math.Exp(-0.5 * x * x);
                     CQT[(i * outN) + j] = x;
                     l2norm[i] += x * x;
@@ -115,10 +115,10 @@ namespace cylerel.DSP
             // Dividing by twice the row's L2 norm leaves every row with an L2 norm of 0.5.
             for( int i = 0; i < cqtN; i++)
             {
-                double _l2 = 1 / l2norm[i];
+                double inverseNorm = 1 / l2norm[i];
                 for( int j = 0; j < outN; j++ )
                 {
-                    CQT[(i * outN) + j] *= _l2;
+                    CQT[(i * outN) + j] *= inverseNorm;
                 }
             }
         }
@@ -226,7 +226,7 @@ namespace cylerel.DSP
         private const int MaxBits = 16;
         private const int MinBits = 0;
         private static int[][] m_reversedBits = new int[16][];
-        private static int m_lookupTabletLength = -1;
+        private static int m_lookupTableLength = -1;
         private static Double[,][] m_uRLookup;
         private static Double[,][] m_uILookup;
         private static float[,][] m_uRLookupF;
@@ -293,20 +293,20 @@ namespace cylerel.DSP
                 tempKernel = new float[4 * m_spectrumSize];
                 // Window length for bin k, halving per octave; at most Q·srate/minFreq, so it fits
                 // in the m_spectrumSize complex slots that ConstantQSpectrum sizes for it.
-                uint freq = (uint)Math.Ceiling(m_Q * m_sampleRate / (m_minFreq * Math.Pow(2, (double)k / m_binsPerOctave)));
+                uint windowLength = (uint)Math.Ceiling(m_Q * m_sampleRate / (m_minFreq * Math.Pow(2, (double)k / m_binsPerOctave)));
                 {
                     uint i = 0;
-                    for( ; i < freq; i ++ )
+                    for( ; i < windowLength; i ++ )
                     {
                         // Q full cycles over the window, which puts the kernel's centre at
                         // minFreq·2^(k/b); the sine is negated because the forward FFT uses
                         // e^(+i…), so the kernel lands in the positive bins the data's real FFT holds.
-                        double arg = MathUtils.TwoPi * m_Q * i / freq;
+                        double arg = MathUtils.TwoPi * m_Q * i / windowLength;
                         double cosarg = Math.Cos(arg);
                         double sinarg = -Math.Sin(arg);
                         // Hamming window divided by its length, so long and short kernels have
                         // comparable gain.
-                        double window = (0.54 - 0.46 * Math.Cos(MathUtils.TwoPi * i / freq)) / freq;
+                        double window = (0.54 - 0.46 * Math.Cos(MathUtils.TwoPi * i / windowLength)) / windowLength;
                         tempKernel[2 * i] = (float)(window * cosarg);
                         tempKernel[2 * i + 1] = (float)(window * sinarg);
                     }
@@ -793,12 +793,12 @@ namespace cylerel.DSP
 
         private static void SyncLookupTableLength(int length)
         {
-            if (length > m_lookupTabletLength)
+            if (length > m_lookupTableLength)
             {
                 // Builds ceil(log2(length)) stages, but records the requested length rather than
                 // the power of 2.
                 InitializeComplexRotations((int)Math.Ceiling(Math.Log(length, 2.0)));
-                m_lookupTabletLength = length;
+                m_lookupTableLength = length;
             }
         }
 
@@ -808,7 +808,7 @@ namespace cylerel.DSP
             m_uILookup = null;
             m_uRLookupF = null;
             m_uILookupF = null;
-            m_lookupTabletLength = -1;
+            m_lookupTableLength = -1;
         }
 
         /// <summary>
@@ -986,10 +986,10 @@ namespace cylerel.DSP
             filter.ClearHistory();
             filter.Process(ximg);
 
-            float Bandwith = filterBand * 2;
+            float bandwidth = filterBand * 2;
             // Decimation step; e.g. srate 8000 and a 900–1100 Hz band give 8000/200 = 40 before
             // MathUtils.PreviousPowerOf2. f2 must exceed f1.
-            int numSamples = (int)(Math.Floor(srate / Bandwith));
+            int numSamples = (int)(Math.Floor(srate / bandwidth));
             numSamples = MathUtils.PreviousPowerOf2(numSamples);
             Complex[] final = new Complex[numBins];
             // (numBins - 1)·numSamples must stay below x.Length, and numBins must be a power of 2
@@ -1011,7 +1011,7 @@ namespace cylerel.DSP
         /// as a special implementation of the CZT where the region is bounded by specific
         /// frequencies. As of now, specifying *all* the frequencies, such that the total number of
         /// bins is x.Length, yields a O(x.Length * lg(x.Length) ). However, it has some checks that
-        /// make a block srate/Bandwith * lg(srate/Bandwith) if it is too large, in that it becomes similar
+        /// make a block srate/bandwidth * lg(srate/bandwidth) if it is too large, in that it becomes similar
         /// to figuring out multiple blocks for an FFT when one cannot load all of the data. Will be
         /// tested further for precision, since it computes within a bunch of blocks a single FFT. 
         /// </summary>
@@ -1040,8 +1040,8 @@ namespace cylerel.DSP
             filter.ClearHistory();
             filter.Process(ximg);
 
-            float Bandwith = filterBand * 2;
-            int numSamples = (int)(Math.Floor(srate / Bandwith));
+            float bandwidth = filterBand * 2;
+            int numSamples = (int)(Math.Floor(srate / bandwidth));
             numSamples = MathUtils.PreviousPowerOf2(numSamples);
             // e.g. 4096 samples with a step of 32 give 128 bins; the FFT needs this count to be a
             // power of 2.

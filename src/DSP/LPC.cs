@@ -98,7 +98,7 @@ namespace cylerel.DSP
                 m_lpcData.Zs[i] = x[order - i - 1] ;
             }
             float sum;
-            float err2;
+            float error;
 
             // Zero or negative when x is no longer than order, which leaves the loop empty and
             // makes the final division meaningless.
@@ -121,9 +121,9 @@ namespace cylerel.DSP
                     m_lpcData.Zs[j] = m_lpcData.Zs[j - 1];
                 }
                 m_lpcData.Zs[0] = x[i];
-                err2 = x[i] - sum;
-                rms += err2 * err2;
-                residue[i] = err2;
+                error = x[i] - sum;
+                rms += error * error;
+                residue[i] = error;
             }
 
             // normalize RMS 

@@ -45,8 +45,7 @@ namespace cylerel.DSP
             uint length = (uint)data.Length / channels;
             float[] channelRMS = new float[channels];
 
-            // Despite its name, this holds the largest per-channel RMS, not a sum of squares.
-            float maxSumSqr = 0F;
+            float maxRMS = 0F;
             for (uint ch = 0; ch < channels; ch++)
             {
                 float sumSqr = 0F;
@@ -57,7 +56,7 @@ namespace cylerel.DSP
                 }
                 // RMS over this channel's samples only, read at a stride of channels.
                 channelRMS[ch] = (float)System.Math.Sqrt(sumSqr / length);
-                if (channelRMS[ch] > maxSumSqr) maxSumSqr = channelRMS[ch];
+                if (channelRMS[ch] > maxRMS) maxRMS = channelRMS[ch];
             }
 
             // Default linked channels mode
@@ -68,7 +67,7 @@ namespace cylerel.DSP
             if (mode == ChannelsMode.Linked)
             {
                 // A silent buffer has nothing to scale and keeps gain 1.
-                float coefficient = maxSumSqr > 0 ? level / maxSumSqr : 1f;
+                float coefficient = maxRMS > 0 ? level / maxRMS : 1f;
                 for (uint s = 0; s < length * channels; s++)
                 {
                     normalized[s] = data[s] * coefficient;
@@ -194,10 +193,10 @@ namespace cylerel.DSP
             }
 
             // Set up variables
-            uint stride = (uint)data.Length / channels;
-            // stride is the number of frames, so durations are measured per channel rather than
-            // over the total sample count.
-            float originalDuration = stride / sampleRate;
+            uint frames = (uint)data.Length / channels;
+            // Durations are measured in frames, so per channel rather than over the total sample
+            // count.
+            float originalDuration = frames / sampleRate;
 
             // Test if duration must be shorter than original
             if (mode == CroppingMode.EnsureGivenDuration && maxDuration > originalDuration)
@@ -218,11 +217,11 @@ namespace cylerel.DSP
             // Amounts are in frames; each removed frame drops one sample from every channel.
             int crop = (int)(cropLeft * sampleRate);
             int cropEnd = (int)(cropRight * sampleRate);
-            int croppedStride = (int)(stride - crop - cropEnd);
-            float[] croppedData = new float[croppedStride * channels];
+            int croppedFrames = (int)(frames - crop - cropEnd);
+            float[] croppedData = new float[croppedFrames * channels];
 
             // Iterate over all channels
-            for (uint s = 0; s < croppedStride; s++)
+            for (uint s = 0; s < croppedFrames; s++)
             {
                 for (uint ch = 0; ch < channels; ch++)
                 {
@@ -364,8 +363,8 @@ namespace cylerel.DSP
                 throw new System.Exception("Durations must be greater or equal to 0.");
             }
 
-            uint stride = (uint)data.Length / channels;
-            float originalDuration = stride / sampleRate;
+            uint frames = (uint)data.Length / channels;
+            float originalDuration = frames / sampleRate;
 
             if (durationIn > originalDuration || durationOut > originalDuration)
             {
@@ -412,7 +411,7 @@ namespace cylerel.DSP
             {
                 float rate = (float)s / System.Math.Max(lengthOut - 1, 1);
                 // Frame index counted back from the last frame.
-                uint index = stride - 1 - s;
+                uint index = frames - 1 - s;
                 switch (curveOut)
                 {
                     case LevelCurve.Linear:
@@ -537,8 +536,8 @@ namespace cylerel.DSP
             }
 
             // Set up variables
-            uint stride = (uint)data.Length / channels;
-            float originalDuration = stride / sampleRate;
+            uint frames = (uint)data.Length / channels;
+            float originalDuration = frames / sampleRate;
 
             // Test if duration must be longer than original
             if (mode == PaddingMode.EnforceMinDuration && minDuration < originalDuration)
@@ -561,8 +560,8 @@ namespace cylerel.DSP
             uint padRightSamples = (uint)(padRight * sampleRate);
 
             // Iterate over all channels
-            float[] paddedData = new float[(stride + padLeftSamples + padRightSamples) * channels];
-            for (uint s = 0; s < stride; s++)
+            float[] paddedData = new float[(frames + padLeftSamples + padRightSamples) * channels];
+            for (uint s = 0; s < frames; s++)
             {
                 for (uint ch = 0; ch < channels; ch++)
                 {
@@ -758,8 +757,8 @@ namespace cylerel.DSP
             int margin = ((int)(analysisWindowDuration * sampleRate)) / 2;
             // Frame count; markers hold one entry per frame, so a frame is kept or dropped across
             // all channels together.
-            uint stride = (uint)(data.Length / channels);
-            float[] markers = new float[stride];
+            uint frames = (uint)(data.Length / channels);
+            float[] markers = new float[frames];
             float previousSumSqr = 0f;
             uint windowLength = 0;
 
@@ -769,7 +768,7 @@ namespace cylerel.DSP
             float val = 0f;
             uint minSamples = (uint)(minDuration * sampleRate);
             int cutBegin = 0;
-            int newStride = (int)stride;
+            int newFrames = (int)frames;
             for (int s = 0; s < markers.Length; s++)
             {
                 int start = s - margin;
@@ -779,7 +778,7 @@ namespace cylerel.DSP
                 float sumSqr = 0f;
                 if (s == 0)
                 {
-                    for (int w = 0; w <= end && w < stride; w++)
+                    for (int w = 0; w <= end && w < frames; w++)
                     {
                         // The window sums every channel, and windowLength counts samples, not
                         // frames, so the level is the RMS over all channels combined.
@@ -803,7 +802,7 @@ namespace cylerel.DSP
                             windowLength--;
                         }
                     }
-                    if (end < stride)
+                    if (end < frames)
                     {
                         for (int ch = 0; ch < channels; ch++)
                         {
@@ -832,8 +831,8 @@ namespace cylerel.DSP
                 {
                     if (s - cutBegin >= minSamples)
                     {
-                        // newStride counts frames; the output holds newStride * channels samples.
-                        newStride -= s - cutBegin;
+                        // The output holds newFrames * channels samples.
+                        newFrames -= s - cutBegin;
                     }
                     else
                     {
@@ -845,15 +844,15 @@ namespace cylerel.DSP
                 }
             }
             // Handle cut at the very end
-            if (markers[stride - 1] == 0f)
+            if (markers[frames - 1] == 0f)
             {
-                if (stride - cutBegin >= minSamples)
+                if (frames - cutBegin >= minSamples)
                 {
-                    newStride -= (int)(stride - cutBegin);
+                    newFrames -= (int)(frames - cutBegin);
                 }
                 else
                 {
-                    for (int m = cutBegin; m < stride; m++)
+                    for (int m = cutBegin; m < frames; m++)
                     {
                         markers[m] = 1f;
                     }
@@ -861,7 +860,7 @@ namespace cylerel.DSP
             }
 
             // Create new sound buffer
-            float[] trimmedData = new float[newStride * channels];
+            float[] trimmedData = new float[newFrames * channels];
             int index = 0;
             for (int s = 0; s < markers.Length; s++)
             {

@@ -78,15 +78,15 @@ namespace cylerel.Modelling.Curve_Fitting
             // The best value starts at 0, so a model is chosen only with a strictly positive
             // coefficient. If none exceeds 0, the first model is returned. On a tie the earlier
             // model is kept, because the comparison is strict.
-            double Pearson_Tempature = 0;
+            double bestPearson = 0;
             int chosenRegressionModel = 0;
             for (int i = 0; i < modelLength; i++)
             {
-                double Pearson_Coefficient = regressionList[i].PearsonCoefficient;
+                double pearsonCoefficient = regressionList[i].PearsonCoefficient;
 
-                if (Pearson_Coefficient > Pearson_Tempature)
+                if (pearsonCoefficient > bestPearson)
                 {
-                    Pearson_Tempature = Pearson_Coefficient;
+                    bestPearson = pearsonCoefficient;
                     chosenRegressionModel = i;
                 }
 

@@ -6,14 +6,14 @@ namespace cylerel.Modelling.Curve_Fitting
     {
         private int m_numIterations = 0;
         private double m_chiSquareEpsilon = 0;
-        private Decomposition m_decompositon = Decomposition.LUDecomposition;
+        private Decomposition m_decomposition = Decomposition.LUDecomposition;
         private double m_chiSquare = 0;
 
         public NonLinearRegression(double chiSquareEpsilon, int numIterations, Decomposition decomposition)
         {
             m_chiSquareEpsilon = chiSquareEpsilon;
             m_numIterations = numIterations;
-            m_decompositon = decomposition;
+            m_decomposition = decomposition;
         }
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace cylerel.Modelling.Curve_Fitting
             double pastChiSquare = 0.0;
             try//Can throw singular exception.
             {
-                LevenbergMarquardt LM = new LevenbergMarquardt(model, 3, m_decompositon);
+                LevenbergMarquardt LM = new LevenbergMarquardt(model, 3, m_decomposition);
                 for (int i = 0; i < m_numIterations; i++)
                 {
                     m_chiSquare = LM.Iterate();

@@ -56,23 +56,23 @@ namespace cylerel.Modelling.Curve_Fitting
             m_data = Helper.MergeArrays(ref dataX, ref dataY);//Merge data for ease of regressions.
 
             double max = Helper.Max(ref dataY);
-            double b = 0.0;
+            double meanLog = 0.0;
 
             //initial code for estimating the values
             for (int i = 0; i < dataY.Length; i++)
             {
                 // Averages ln|y|. A zero y gives negative infinity, and empty input leaves the
                 // average undefined, so neither gives a finite start.
-                b += Math.Log(Math.Abs(dataY[i]));
+                meanLog += Math.Log(Math.Abs(dataY[i]));
             }
-            b /= dataY.Length;
+            meanLog /= dataY.Length;
 
             // Parameter 0 starts at 1, parameter 1 at −1.5 times the largest y, and parameter 2 at
             // minus the mean log of |y|. For y = 1, e and e² the mean log is 1, so parameter 2
             // starts at −1.
             m_regressionParameters[0] = new Parameter(1);
             m_regressionParameters[1] = new Parameter(-1.5 * max);
-            m_regressionParameters[2] = new Parameter(-b);
+            m_regressionParameters[2] = new Parameter(-meanLog);
 
 
             // The result depends on these starting values. The solver only refines them and may

@@ -24,13 +24,13 @@ namespace cylerel.Modelling.Probabililty_Distributions
 			foreach (var t in types)
 			{
 				var constructors = t.GetConstructors();
-				object[] ci = null;
+				object[] constructorArgument = null;
 				IDistribution d = null;
 				foreach (var c in constructors)
 				{
 					if (c.GetParameters().Length == 0)
 					{
-						d = c.Invoke(ci) as IDistribution;
+						d = c.Invoke(constructorArgument) as IDistribution;
 						break;
 					}
 				}
@@ -192,8 +192,8 @@ namespace cylerel.Modelling.Probabililty_Distributions
 
 					for (Int32 i = 0; i < bins; i++)
 					{
-						Single n = min + (i + 0.5f) * (max - min) / bins;
-						generated[i] = (distribution as IContinuousDistribution).GenerateNext(n, parameters);
+						Single binCentre = min + (i + 0.5f) * (max - min) / bins;
+						generated[i] = (distribution as IContinuousDistribution).GenerateNext(binCentre, parameters);
 					}
 				}
 			}

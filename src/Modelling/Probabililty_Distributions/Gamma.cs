@@ -83,8 +83,8 @@ namespace cylerel.Modelling.Probabililty_Distributions
 		public Single NextInterval(Single frequency, DistributionParameters parameters)
 		{
 			Single d = this.GenerateNextRandom(parameters);
-			GammaParameters test = parameters as GammaParameters;
-			return d * test.Alpha / test.R / frequency;
+			GammaParameters p = parameters as GammaParameters;
+			return d * p.Alpha / p.R / frequency;
 		}
 
 		/// <summary>
@@ -95,10 +95,10 @@ namespace cylerel.Modelling.Probabililty_Distributions
 		{
 			Single mean = ProbabilityHelperFunctions.Mean(ref data);
 			Single variance = ProbabilityHelperFunctions.Variance(ref data);
-			Single beta = mean / variance;
+			Single alpha = mean / variance;
 			Single r = mean * mean / variance;
 
-			parameters = new GammaParameters(r, beta);
+			parameters = new GammaParameters(r, alpha);
 		}
 		#endregion
 	}

@@ -81,8 +81,8 @@ namespace cylerel.Modelling.Probabililty_Distributions
 		public Single NextInterval(Single frequency, DistributionParameters parameters)
 		{
 			Single d = this.GenerateNextRandom(parameters);
-			GaussParameters test = parameters as GaussParameters;
-			return d / test.Mu / frequency;
+			GaussParameters p = parameters as GaussParameters;
+			return d / p.Mu / frequency;
 		}
 
 		public void Estimate(ref Single[] data, out DistributionParameters parameters)

@@ -73,13 +73,13 @@ namespace cylerel.Modelling.Probabililty_Distributions
 			// until they pass U, so the expected number of steps grows with lambda. Lambda 0
 			// always returns 0.
 			Int32 val = 0;
-			Double fact = Math.Exp(-lambda);
-			Double probability = fact;
+			Double cumulative = Math.Exp(-lambda);
+			Double probability = cumulative;
 			Double U = rand.NextDouble();
-			while (fact <= U)
+			while (cumulative <= U)
 			{
 				probability *= lambda / (val + 1.0);
-				fact += probability;
+				cumulative += probability;
 				val++;
 			}
 
@@ -101,8 +101,8 @@ namespace cylerel.Modelling.Probabililty_Distributions
 		public Single NextInterval(Single frequency, DistributionParameters parameters)
 		{
 			Single d = this.GenerateNextRandom(parameters);
-			PoissonParameters test = parameters as PoissonParameters;
-			return d / frequency / test.Lambda;
+			PoissonParameters p = parameters as PoissonParameters;
+			return d / frequency / p.Lambda;
 		}
 
 		/// <summary>
