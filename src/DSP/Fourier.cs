@@ -225,7 +225,7 @@ namespace cylerel.DSP
         private const int MinLength = 1;
         private const int MaxBits = 16;
         private const int MinBits = 0;
-        private static int[][] m_reversedBits = new int[16][];
+        private static int[][] m_reversedBits = new int[MaxBits][];
         private static int m_lookupTableLength = -1;
         private static Double[,][] m_uRLookup;
         private static Double[,][] m_uILookup;
