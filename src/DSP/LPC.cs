@@ -329,7 +329,7 @@ namespace cylerel.DSP
         /*-----------------------------------------------------------------------*/
         public static float Analyze(float[] x, int N, float[] b, int M, StabilityCheck checkStability)
         {
-            float[] c1c = new float[M + 2];
+            float[] reflection = new float[M + 2];
             float[] rxx = new float[M + 2];
 
             /* Calculate the autocorrelations to r[M + 1] */
@@ -344,15 +344,15 @@ namespace cylerel.DSP
             b[0] = 1.0f;
             // Silent input gives all-zero predictor coefficients instead of a division by zero.
             if (rxx[0] != 0.0)
-                b[1] = c1c[0] = (-rxx[1]) / rxx[0];
+                b[1] = reflection[0] = (-rxx[1]) / rxx[0];
             else
-                b[1] = c1c[0] = 0.0f;
+                b[1] = reflection[0] = 0.0f;
 
 
             for (int i = 2; i <= M; i++)
                 b[i] = 0.0f;
             // Error energy after the first-order step: r0 + r1*k1 = r0*(1 - k1^2).
-            float e = rxx[0] + rxx[1] * c1c[0];
+            float e = rxx[0] + rxx[1] * reflection[0];
 
             for (int i = 1; i < M; ++i)
             {
@@ -362,23 +362,23 @@ namespace cylerel.DSP
                     sum += rxx[i - j + 1] * b[j];
 
                 if (e != 0.0f)
-                    c1c[i] = (-sum) / e;
+                    reflection[i] = (-sum) / e;
                 else
-                    c1c[i] = 0.0f;
+                    reflection[i] = 0.0f;
 
                 /*
                  * Update only half of the b's, remainder are mirror image
                  */
                 for (int j = 1; j <= ((i + 1) / 2); j++)
                 {
-                    float aj = b[j] + c1c[i] * b[i - j + 1];
-                    b[i - j + 1] += c1c[i] * b[j];
+                    float aj = b[j] + reflection[i] * b[i - j + 1];
+                    b[i - j + 1] += reflection[i] * b[j];
                     b[j] = aj;
                 }
-                b[i + 1] = c1c[i];
+                b[i + 1] = reflection[i];
 
                 // Error shrinks by the factor (1 - k_i^2) at each order.
-                e += c1c[i] * sum;
+                e += reflection[i] * sum;
 
             }
 
